@@ -1,0 +1,10 @@
+namespace Game.LetsPlay
+{
+	public enum PlayRoomState
+	{
+		Waiting = 0,
+		Joining,
+		Starting,
+		Playing,
+	}
+}

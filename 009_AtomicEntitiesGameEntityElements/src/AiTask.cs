@@ -1,0 +1,9 @@
+namespace AtomicEntities.GameEntity.Elements
+{
+    public enum AiTask
+    {
+        None,
+        Carryable, 
+        AttackPlayer
+    }
+}

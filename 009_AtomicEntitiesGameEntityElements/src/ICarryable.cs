@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace AtomicEntities.GameEntity.Elements
+{
+    /// <summary>
+    /// An object that can be picked up, dropped or thrown through its Rigidbody.
+    /// </summary>
+    public interface ICarryable
+    {
+        Rigidbody Rigidbody { get; }
+        bool CanUse { get; }
+        bool IsCarried { get; }
+        void Pickup(Transform holdPoint);
+        void Drop();
+        void Throw(Vector3 direction, float force);
+    }
+}

@@ -1,0 +1,10 @@
+namespace AtomicEntities.GameEntity.Elements
+{
+    /// <summary>
+    /// Contract for anything that does something when clicked.
+    /// </summary>
+    public interface IClickable
+    {
+        void Click();
+    }
+}
