@@ -1,0 +1,14 @@
+// The scenes the game's code opens by name: each builder creates a scene's objects from the project's classes, as the scene file would.
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        public static void RegisterAll()
+        {
+            // The debug menu of 004 joins this scene when that part comes into the build.
+            SceneManager.RegisterScene("Noname_MainMenu_Debug", () => { });
+        }
+    }
+}
