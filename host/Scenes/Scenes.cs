@@ -9,6 +9,21 @@ namespace Host
         {
             // The debug menu of 004 joins this scene when that part comes into the build.
             SceneManager.RegisterScene("Noname_MainMenu_Debug", () => { });
+            SceneManager.RegisterScene("Noname_LetsPlay", BuildLetsPlay);
+            RegisterDemoScenes();
         }
+
+        /// <summary>The game: each part adds its objects, in its own file, as it joins the build.</summary>
+        private static void BuildLetsPlay()
+        {
+            BuildLetsPlayEnvironment();
+            BuildLetsPlaySplines();
+            BuildLetsPlayEntities();
+        }
+
+        static partial void RegisterDemoScenes();
+        static partial void BuildLetsPlayEnvironment();
+        static partial void BuildLetsPlaySplines();
+        static partial void BuildLetsPlayEntities();
     }
 }
