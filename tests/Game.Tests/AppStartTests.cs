@@ -30,6 +30,8 @@ namespace Game.Tests
                 inactive.SetActive(false);
             });
             Application.systemLanguage = SystemLanguage.Russian;
+            // A fresh process: the application of an earlier test's run is gone.
+            typeof(YuCoApplication).GetProperty(nameof(YuCoApplication.Current)).SetValue(null, null);
 
             using var log = new LogCapture();
             Run.Host("Noname_StartTest", 3);
