@@ -9,7 +9,7 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>The skybox shader is art; its placeholder declares the properties the code sets.</summary>
-        internal static Material CreateEnvSkyboxMaterial() => new Material(new Shader("Env/ProceduralSky"),
+        private static Material CreateEnvSkyboxMaterial() => new Material(new Shader("Env/ProceduralSky"),
             "_SkyColor", "_HorizonColor", "_NightSkyColor", "_NightHorizonColor",
             "_SunDirection", "_SunColor", "_SunIntensity", "_SunAngularSize", "_SunHaloIntensity",
             "_MoonDirection", "_MoonColor", "_MoonIntensity", "_MoonAngularSize", "_MoonHaloIntensity",
