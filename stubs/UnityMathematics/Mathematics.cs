@@ -1,4 +1,5 @@
 // Stand-in for Unity.Mathematics: the vector, quaternion and math members the project calls, computed for real.
+#pragma warning disable CS8981 // the library's own lower-case type names
 using System;
 using UnityEngine;
 
