@@ -25,7 +25,6 @@ namespace Unity.Mathematics
         public bool Equals(float3 other) => x == other.x && y == other.y && z == other.z;
         public override bool Equals(object other) => other is float3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => $"float3({x}f, {y}f, {z}f)";
     }
 
     [Serializable]
@@ -50,10 +49,7 @@ namespace Unity.Mathematics
 
         public quaternion(float x, float y, float z, float w) { value = new float4(x, y, z, w); }
 
-        public static quaternion identity => new quaternion(0f, 0f, 0f, 1f);
-
         public static implicit operator quaternion(Quaternion q) => new quaternion(q.x, q.y, q.z, q.w);
-        public static implicit operator Quaternion(quaternion q) => new Quaternion(q.value.x, q.value.y, q.value.z, q.value.w);
 
         public bool Equals(quaternion other) => value.Equals(other.value);
         public override bool Equals(object other) => other is quaternion q && Equals(q);

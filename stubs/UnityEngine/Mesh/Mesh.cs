@@ -32,7 +32,6 @@ namespace UnityEngine
         {
             private readonly Mesh m_Mesh;
             internal MeshDataArray(Mesh mesh) { m_Mesh = mesh; }
-            public int Length => 1;
             public MeshData this[int index] => new MeshData(m_Mesh);
             public void Dispose() { }
         }
