@@ -7,7 +7,7 @@ using UnityEngine;
 namespace AtomicEntities.GameEntity.Elements
 {
     [Serializable]
-    public sealed class AiEnabledBehaviour : IGameEntityBehaviour
+    public sealed class AiEnabledBehaviour : IGameEntityInit, IGameEntityEnable, IGameEntityDisable
     {
         [SerializeField] private ReactiveVariable<bool> _aiEnabled = true;
 

@@ -3,5 +3,7 @@ namespace AtomicEntities.GameEntity.Elements
     public enum AiRole
     {
         None,
+        Default,
+        Attacker,
     }
 }

@@ -237,7 +237,7 @@ namespace AtomicEntities.GameEntity.Elements
                 return;
             }
             
-            bool isCharging = intent.Input.AimCameraHold;
+            bool isCharging = intent.Input.IsAimCameraHold;
             SetThrowCharging(isCharging);
 
             float min = Mathf.Min(_throwForceMin, _throwForceMax);
@@ -264,7 +264,7 @@ namespace AtomicEntities.GameEntity.Elements
         public bool CanActionHandle(in PlayerIntent intent, float deltaTime)
         {
             return IsCarried && CarriedItem.CanUse
-                             && (intent.Input.AimCameraHold || intent.Input.PrimaryAttackDown);
+                             && (intent.Input.IsAimCameraHold || intent.Input.PrimaryAttackDown);
         }
 
         public void ActionExecute(in PlayerIntent intent, float deltaTime)

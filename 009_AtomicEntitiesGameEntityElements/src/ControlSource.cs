@@ -6,6 +6,7 @@ namespace AtomicEntities.GameEntity.Elements
     public enum ControlSource
     {
         AI,
-        Player
+        Player,
+        None
     }
 }

@@ -7,5 +7,6 @@ namespace AtomicEntities.GameEntity.Elements
         /// </summary>
         Default,
         Floor,
+        Lava,
     }
 }

@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.Gizmos: editor drawing, which draws nothing here.
+namespace UnityEngine
+{
+    public static partial class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+    }
+}
