@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine.ParticleSystem: play state only; playing is logged, as nothing is drawn.
+// Stand-in for UnityEngine.ParticleSystem: play state only (playing on wake if set); playing is logged, as nothing is drawn.
 namespace UnityEngine
 {
-    public partial class ParticleSystem : Component
+    public partial class ParticleSystem : Behaviour
     {
         public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
@@ -11,6 +11,11 @@ namespace UnityEngine
         {
             isPlaying = true;
             Debug.Log($"Particles: {name} play");
+        }
+
+        private void OnEnable()
+        {
+            if (playOnAwake) Play();
         }
 
         public void Stop() => isPlaying = false;
