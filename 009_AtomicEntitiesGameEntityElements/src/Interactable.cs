@@ -174,8 +174,9 @@ namespace AtomicEntities.GameEntity.Elements
             // gives 0.5.
             var progress = duration <= 0f ? 1f : Mathf.Clamp01((Time.time - _holdStartTime) / duration);
 
-            // Skips raising events when progress has not changed enough to matter.
-            if (Mathf.Approximately(_holdProgress, progress))
+            // Skips raising events when progress has not changed enough to matter; reaching 1
+            // always counts, or a value a hair below 1 would never complete the hold.
+            if (Mathf.Approximately(_holdProgress, progress) && progress < 1f)
                 return;
 
             RaiseHoldProgress(progress);
