@@ -1,6 +1,5 @@
 // The game entities of Noname_LetsPlay (009): a visitor that selects and interacts, a lever with reactions, a lamp, zones.
 using System;
-using System.Reflection;
 using Atomic.Elements;
 using AtomicEntities.GameEntity.Core;
 using AtomicEntities.GameEntity.Elements;
@@ -131,18 +130,5 @@ namespace Host
 
         private static AudioEventComposite Sound(string clip) =>
             new AudioEventComposite().Set("_clips", new[] { AudioClip.Create(clip, 4410, 1, 44100, false) });
-
-        /// <summary>Sets a serialized field, as the scene file would.</summary>
-        private static T Set<T>(this T target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f == null) continue;
-                f.SetValue(target, value);
-                return target;
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
     }
 }

@@ -1,5 +1,4 @@
 // The day cycle of Noname_LetsPlay (002): clock, sun and moon, their lights, atmosphere, skybox, clock hands, point lights and the time HUD, wired as the scene file would.
-using System.Reflection;
 using Modules.Env;
 using UnityEngine;
 using UnityEngine.Events;
@@ -18,9 +17,6 @@ namespace Host
 
         static partial void BuildLetsPlayEnvironment()
         {
-            const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            void Set(object target, string field, object value) => target.GetType().GetField(field, fields).SetValue(target, value);
-            object Get(object target, string field) => target.GetType().GetField(field, fields).GetValue(target);
             GameObject Child(string name, Transform parent)
             {
                 var go = new GameObject(name);
@@ -36,48 +32,48 @@ namespace Host
 
             var env = new GameObject("Environment");
             var time = env.AddComponent<EnvTimeController>();
-            Set(time, "fullDayDurationMinutes", 1f);
-            Set(time, "initialHour", 5);
-            Set(time, "initialMinute", 50);
-            Set(time, "sun", Child("Sun", env.transform).transform);
-            Set(time, "moon", Child("Moon", env.transform).transform);
+            time.Set("fullDayDurationMinutes", 1f);
+            time.Set("initialHour", 5);
+            time.Set("initialMinute", 50);
+            time.Set("sun", Child("Sun", env.transform).transform);
+            time.Set("moon", Child("Moon", env.transform).transform);
 
             var lighting = env.AddComponent<EnvCelestialLighting>();
-            Set(lighting, "timeController", time);
-            Set(lighting, "sunLight", AddLight(Child("Sun Light", env.transform), LightType.Directional));
-            Set(lighting, "moonLight", AddLight(Child("Moon Light", env.transform), LightType.Directional));
+            lighting.Set("timeController", time);
+            lighting.Set("sunLight", AddLight(Child("Sun Light", env.transform), LightType.Directional));
+            lighting.Set("moonLight", AddLight(Child("Moon Light", env.transform), LightType.Directional));
             lighting.ActiveLightChanged += light => Debug.Log("Lit by: " + (light != null ? light.name : "none"));
 
             var skyboxMaterial = CreateEnvSkyboxMaterial();
             var atmosphere = env.AddComponent<EnvAtmosphere>();
-            Set(atmosphere, "skyboxMaterial", skyboxMaterial);
-            Set(atmosphere, "celestialLighting", lighting);
-            Set(atmosphere, "timeController", time);
-            Set(atmosphere, "fogEnabled", true);
+            atmosphere.Set("skyboxMaterial", skyboxMaterial);
+            atmosphere.Set("celestialLighting", lighting);
+            atmosphere.Set("timeController", time);
+            atmosphere.Set("fogEnabled", true);
             // Each profile starts blending toward the next at its hour: the sun light fades in from
             // sunrise (06:00) and is out by sunset (18:00), when the moon takes over.
             foreach (var (profile, hour) in new[] { ("night", 6), ("dawn", 7), ("day", 16), ("sunset", 17) })
-                Set(Get(atmosphere, profile), "transitionStartHour", hour);
+                atmosphere.Get(profile).Set("transitionStartHour", hour);
 
             var skybox = env.AddComponent<EnvSkybox>();
-            Set(skybox, "skyboxMaterial", skyboxMaterial);
-            Set(skybox, "profile", ScriptableObject.CreateInstance<EnvSkyboxProfile>());
-            Set(skybox, "timeController", time);
-            Set(skybox, "atmosphere", atmosphere);
+            skybox.Set("skyboxMaterial", skyboxMaterial);
+            skybox.Set("profile", ScriptableObject.CreateInstance<EnvSkyboxProfile>());
+            skybox.Set("timeController", time);
+            skybox.Set("atmosphere", atmosphere);
 
             var clock = Child("Clock", env.transform).transform;
-            ((UnityEvent<float>)Get(time, "onHour")).AddListener(Child("Hour Hand", clock).AddComponent<EnvClockRotate>().RotateZ);
-            ((UnityEvent<float>)Get(time, "onMinute")).AddListener(Child("Minute Hand", clock).AddComponent<EnvClockRotate>().RotateZ);
+            ((UnityEvent<float>)time.Get("onHour")).AddListener(Child("Hour Hand", clock).AddComponent<EnvClockRotate>().RotateZ);
+            ((UnityEvent<float>)time.Get("onMinute")).AddListener(Child("Minute Hand", clock).AddComponent<EnvClockRotate>().RotateZ);
 
             var lamps = Child("Street Lamps", env.transform).transform;
             for (var i = 0; i < 3; i++)
                 AddLight(Child("Lamp " + (i + 1), lamps), LightType.Point).transform.localPosition = new Vector3(i * 5f, 3f, 0f);
             var lampsController = env.AddComponent<EnvLightsController>();
-            Set(lampsController, "_initLightPoints", true);
+            lampsController.Set("_initLightPoints", true);
             // The lamps burn while the sun is down.
-            ((UnityEvent<bool>)Get(lighting, "onSun")).AddListener(sunUp => lampsController.SetActiveAll(!sunUp));
+            ((UnityEvent<bool>)lighting.Get("onSun")).AddListener(sunUp => lampsController.SetActiveAll(!sunUp));
 
-            Set(env.AddComponent<EnvTimeDebugDisplay>(), "timeController", time);
+            env.AddComponent<EnvTimeDebugDisplay>().Set("timeController", time);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Atomic.Entities;
+using Host;
 using AtomicEntities.GameEntity.Core;
 using AtomicEntities.GameEntity.Elements;
 using AudioEngine.Composite;
@@ -273,15 +274,7 @@ namespace Game.Tests
         public void SceneVisitorInteractsWithTheSelectedLeverAndTheZonesAroundIt()
         {
             using var log = new LogCapture();
-            try
-            {
-                Run.Host("Noname_LetsPlay", 77, "wait 30", "interact", "wait 5", "interact", "wait 40");
-            }
-            finally
-            {
-                // The application is made once per process; the next test that starts it gets its own.
-                typeof(YuCoApplication).GetProperty(nameof(YuCoApplication.Current)).SetValue(null, null);
-            }
+            Run.Host("Noname_LetsPlay", 77, "wait 30", "interact", "wait 5", "interact", "wait 40");
 
             Assert.Contains("Lever selected", log.Lines);
             Assert.Single(log.Lines, l => l.StartsWith("Audio: lever_click"));
@@ -421,22 +414,6 @@ namespace Game.Tests
             entity.AddBehaviour(other);
             UnityEngine.Object.DestroyImmediate(entity.gameObject);
             Assert.Equal(new[] { "Init", "Enable", "Disable", "Dispose" }, other.Calls);
-        }
-    }
-
-    internal static class FieldSetter
-    {
-        /// <summary>Sets a serialized field, as the scene file would.</summary>
-        public static T Set<T>(this T target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f == null) continue;
-                f.SetValue(target, value);
-                return target;
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
     }
 }
