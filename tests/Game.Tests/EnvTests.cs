@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using Host;
 using Modules.Env;
 using UnityEngine;
 using UnityEngine.Events;
@@ -12,11 +12,6 @@ namespace Game.Tests
     /// <summary>The day cycle as Noname_LetsPlay builds it: a one-minute day starting at 05:50, 0.4 game minutes a frame.</summary>
     public class EnvTests
     {
-        private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-        private static object Get(object target, string field) => target.GetType().GetField(field, Fields).GetValue(target);
-        private static void Set(object target, string field, object value) => target.GetType().GetField(field, Fields).SetValue(target, value);
-
         private static EnvTimeController Boot()
         {
             Run.Host("Noname_LetsPlay", 0);
@@ -39,7 +34,7 @@ namespace Game.Tests
             var changes = 0;
             var hourAngles = new List<float>();
             clock.TimeChanged += _ => changes++;
-            ((UnityEvent<float>)Get(clock, "onHour")).AddListener(hourAngles.Add);
+            ((UnityEvent<float>)clock.Get("onHour")).AddListener(hourAngles.Add);
 
             Frames(25);
             Assert.Equal(360d, clock.MinutesOfDay, 2);
@@ -60,7 +55,7 @@ namespace Game.Tests
             Frames(3);
             Assert.Equal(0.2d, clock.MinutesOfDay, 2);
 
-            Set(clock, "_direction", EnvTimeDirection.Backward);
+            clock.Set("_direction", EnvTimeDirection.Backward);
             clock.SetTime(0, 0);
             Frames(1);
             Assert.Equal(1439.6d, clock.MinutesOfDay, 2);
@@ -165,15 +160,15 @@ namespace Game.Tests
             Assert.Equal(300f, RenderSettings.fogEndDistance);
             Assert.Same(LightNamed("Moon Light"), RenderSettings.sun);
 
-            Set(atmosphere, "reflectionMode", DefaultReflectionMode.Custom);
-            Set(atmosphere, "reflectionBounces", 0);
+            atmosphere.Set("reflectionMode", DefaultReflectionMode.Custom);
+            atmosphere.Set("reflectionBounces", 0);
             atmosphere.ApplyEnvironmentSettings();
             Assert.Contains(log.Lines, l => l.StartsWith("Warning: EnvAtmosphere: Custom reflection mode was skipped"));
             Assert.Equal(DefaultReflectionMode.Skybox, RenderSettings.defaultReflectionMode);
             Assert.Equal(1, RenderSettings.reflectionBounces);
 
             var cubemap = new Cubemap();
-            Set(atmosphere, "customReflection", cubemap);
+            atmosphere.Set("customReflection", cubemap);
             atmosphere.ApplyEnvironmentSettings();
             Assert.Equal(DefaultReflectionMode.Custom, RenderSettings.defaultReflectionMode);
             Assert.Same(cubemap, RenderSettings.customReflectionTexture);
@@ -231,8 +226,8 @@ namespace Game.Tests
             var go = new GameObject("Own Sky");
             go.SetActive(false);
             var own = go.AddComponent<EnvSkybox>();
-            Set(own, "skyboxMaterial", source);
-            Set(own, "timeController", clock);
+            own.Set("skyboxMaterial", source);
+            own.Set("timeController", clock);
             go.SetActive(true);
             Frames(1);
             Assert.Equal("Sky (QuareNo Runtime)", RenderSettings.skybox.name);
