@@ -19,11 +19,15 @@ namespace Host
             BuildLetsPlayEnvironment();
             BuildLetsPlaySplines();
             BuildLetsPlayEntities();
+            BuildLetsPlayCarrying();
+            BuildLetsPlayMotor();
         }
 
         static partial void RegisterDemoScenes();
         static partial void BuildLetsPlayEnvironment();
         static partial void BuildLetsPlaySplines();
         static partial void BuildLetsPlayEntities();
+        static partial void BuildLetsPlayCarrying();
+        static partial void BuildLetsPlayMotor();
     }
 }
