@@ -1,3 +1,4 @@
+using AtomicEntities.GameEntity.Core;
 using UnityEngine;
 
 namespace AtomicEntities.GameEntity.Elements
@@ -5,7 +6,7 @@ namespace AtomicEntities.GameEntity.Elements
     /// <summary>
     /// An object that can be picked up, dropped or thrown through its Rigidbody.
     /// </summary>
-    public interface ICarryable
+    public interface ICarryable : IGameEntityInit, IGameEntityEnable, IGameEntityDisable, IGameEntityDispose
     {
         Rigidbody Rigidbody { get; }
         bool CanUse { get; }

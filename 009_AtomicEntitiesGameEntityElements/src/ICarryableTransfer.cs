@@ -7,7 +7,7 @@ namespace AtomicEntities.GameEntity.Elements
     /// Moves carried items in and out, with optional predicates that decide whether each move is
     /// allowed.
     /// </summary>
-    public interface ICarryableTransfer : IInteractionSettings
+    public interface ICarryableTransfer : IInteractionSettings, IGameEntityInit, IGameEntityEnable, IGameEntityDisable
     {
         bool IsActive { get; }
 

@@ -3,7 +3,11 @@ namespace UnityEngine
 {
     public partial class Rigidbody : Component
     {
-        public Rigidbody() => Physics.EnsureStepping();
+        public Rigidbody()
+        {
+            Physics.EnsureStepping();
+            All.Add(this);
+        }
 
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
