@@ -31,7 +31,7 @@ namespace Host
             floor.transform.position = new Vector3(20f, -0.5f, 0f);
             floor.size = new Vector3(20f, 1f, 20f);
 
-            var crate = Entity("Crate", new Vector3(20f, 0.2f, 1.5f));
+            var crate = Entity("Crate", new Vector3(20f, 0.21f, 1.5f));
             crate.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
             var dispatcher = crate.AddComponent<YuCoCollisionDispatcher>();
             dispatcher.OnEnter += hit => Debug.Log($"Crate hits {hit.gameObject.name}");

@@ -117,23 +117,29 @@ namespace UnityEngine
                 var solids = Collider.All.FindAll(c => c.IsLive && !c.isTrigger && c.attachedRigidbody != body);
                 if (body.useGravity) body.linearVelocity += gravity * dt;
 
-                // Solids touched now take the velocity into them; solids the body is deep inside are passed through.
-                var blocking = new List<(Collider, Collider)>();
+                // Solids touched now take the velocity into them; a solid holding the body's centre is passed through.
+                var blocking = new List<(Collider, Collider, float)>();
                 foreach (var o in own)
                     foreach (var s in solids)
                     {
-                        var gap = Gap(o.ClosestPoint, s.ClosestPoint, o.bounds.center);
-                        if (gap < Skin * 0.25f) continue;
-                        blocking.Add((o, s));
+                        var center = o.bounds.center;
+                        if ((s.ClosestPoint(center) - center).sqrMagnitude < 1e-10f) continue;
+                        var gap = Gap(o.ClosestPoint, s.ClosestPoint, center);
+                        blocking.Add((o, s, gap));
                         if (gap < Skin) Slide(body, o, s, dt);
                     }
 
                 var start = body.position;
                 var move = body.linearVelocity * dt;
+                // A move is blocked where it brings a solid nearer than half the skin.
                 bool Blocked(float t)
                 {
                     body.position = start + move * t;
-                    return blocking.Exists(p => Gap(p.Item1.ClosestPoint, p.Item2.ClosestPoint, p.Item1.bounds.center) < Skin * 0.5f);
+                    return blocking.Exists(p =>
+                    {
+                        var gap = Gap(p.Item1.ClosestPoint, p.Item2.ClosestPoint, p.Item1.bounds.center);
+                        return gap < Skin * 0.5f && gap < p.Item3;
+                    });
                 }
                 if (Blocked(1f))
                 {
@@ -145,7 +151,7 @@ namespace UnityEngine
                     }
                     Blocked(lo);
                 }
-                foreach (var (o, s) in blocking)
+                foreach (var (o, s, _) in blocking)
                 {
                     if (Gap(o.ClosestPoint, s.ClosestPoint, o.bounds.center) >= Skin) continue;
                     Slide(body, o, s, 0f);
