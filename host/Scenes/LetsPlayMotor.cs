@@ -26,12 +26,12 @@ namespace Host
         public static void Build()
         {
             var floor = new GameObject("MotorFloor");
-            floor.transform.position = new Vector3(20f, -0.5f, 0f);
+            floor.transform.position = new Vector3(-20f, -0.5f, 0f);
             floor.AddComponent<BoxCollider>().size = new Vector3(10f, 1f, 10f);
 
             var human = new GameObject("Human");
             human.SetActive(false);
-            human.transform.position = new Vector3(20f, 1.5f, 0f);
+            human.transform.position = new Vector3(-20f, 1.5f, 0f);
             var capsule = human.AddComponent<CapsuleCollider>();
             capsule.center = Vector3.up;
             human.AddComponent<Rigidbody>().isKinematic = true;

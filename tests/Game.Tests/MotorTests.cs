@@ -45,7 +45,7 @@ namespace Game.Tests
 
             Input("walk 1 0");
             Frames(30);
-            Assert.True(human.transform.position.x > 21f);
+            Assert.True(human.transform.position.x > -19f);
             Assert.Equal(0f, human.transform.position.y, 2);
             Assert.True(human.transform.forward.x > 0.9f);
 
@@ -101,12 +101,12 @@ namespace Game.Tests
         {
             var (human, motor) = Landed();
             var wall = new GameObject("Wall");
-            wall.transform.position = new Vector3(23f, 1f, 0f);
+            wall.transform.position = new Vector3(-17f, 1f, 0f);
             wall.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 10f);
 
             Input("walk 1 0");
             Frames(60);
-            Assert.InRange(human.transform.position.x, 21.9f, 22.01f);
+            Assert.InRange(human.transform.position.x, -18.1f, -17.99f);
             Assert.True(motor.GroundingStatus.IsStableOnGround);
 
             // Past the floor's edge at x 25 there is no stable ground within snapping reach.
@@ -126,7 +126,7 @@ namespace Game.Tests
             var (human, motor) = Landed();
             var humanMotor = human.GetComponent<SceneGameEntity>().GetHumanMotor();
             var platform = new GameObject("Platform");
-            platform.transform.position = new Vector3(30f, -0.5f, 0f);
+            platform.transform.position = new Vector3(-30f, -0.5f, 0f);
             platform.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
             var body = platform.AddComponent<Rigidbody>();
             body.isKinematic = true;
@@ -136,13 +136,13 @@ namespace Game.Tests
             motor.OnDetachedRigidbody += b => detached = b;
 
             // The mount's two-argument form: teleported above the platform, it lands and attaches.
-            motor.SetTransformPositionAndRotation(new Vector3(30f, 0.5f, 0f), Quaternion.identity);
+            motor.SetTransformPositionAndRotation(new Vector3(-30f, 0.5f, 0f), Quaternion.identity);
             Frames(30);
             Assert.Same(body, attached);
             Assert.True(motor.AttachedRigidbody.TryGetComponent<IYuKiAttachableRigidbody>(out _));
             platform.transform.position += new Vector3(1f, 0f, 0f);
             Frames(3);
-            Assert.Equal(31f, human.transform.position.x, 3);
+            Assert.Equal(-29f, human.transform.position.x, 3);
 
             // A gravity manager without gravity holds the ungrounded human where it is; another
             // manager's release does not take it back.
