@@ -58,7 +58,7 @@ namespace Game.LetsPlay
 		private void OnEvent(YuGfGamePlayEventBus obj)
 		{
 			UnityEngine.Debug.Log($"[{GetType().Name}] : {obj.NewPlayState}");
-			if (obj.NewPlayState == YuGfGamePlayState.Play)
+			if (obj.NewPlayState == YuGfGamePlayState.Playing)
 			{
 				// Play state starts the current handle after a 2 second delay; no stop state
 				// cancels that pending delay.
