@@ -16,6 +16,7 @@ namespace Host
         /// <summary>The game: each part adds its objects, in its own file, as it joins the build.</summary>
         private static void BuildLetsPlay()
         {
+            BuildLetsPlayGameContext();
             BuildLetsPlayEnvironment();
             BuildLetsPlaySplines();
             BuildLetsPlayEntities();
@@ -24,6 +25,7 @@ namespace Host
         }
 
         static partial void RegisterDemoScenes();
+        static partial void BuildLetsPlayGameContext();
         static partial void BuildLetsPlayEnvironment();
         static partial void BuildLetsPlaySplines();
         static partial void BuildLetsPlayEntities();
