@@ -41,7 +41,7 @@ namespace Solbetor.GNO.DebugRuntime
                 // Runs on every peer, so each one builds the character from the replicated ID.
                 _player.Initialize(_characterId.Value.ToString());
                 if (IsOwner)
-                    _player.ActivateLocalView(refreshServices: false);
+                    _player.ActivateLocalView(localSimulation: false);
             }
             catch (System.Exception exception)
             {
@@ -85,7 +85,7 @@ namespace Solbetor.GNO.DebugRuntime
 
         // Owner -> server movement command, declared by NGO RPC metadata.
         [Rpc(SendTo.Server, InvokePermission = RpcInvokePermission.Owner, Delivery = RpcDelivery.Unreliable)]
-        private void MoveRpc(Vector2 command) => AcceptCommand(command);
+        private void MoveRpc(Vector2 command) { if (!RpcSent(nameof(MoveRpc), command)) AcceptCommand(command); }
 
         private void AcceptCommand(Vector2 command)
         {
