@@ -7,8 +7,9 @@ namespace Host
     {
         public static void RegisterAll()
         {
-            // The debug menu of 004 joins this scene when that part comes into the build.
-            SceneManager.RegisterScene("Noname_MainMenu_Debug", () => { });
+            // The debug menu of 004 and the level it lists.
+            SceneManager.RegisterScene("Noname_MainMenu_Debug", BuildMainMenuDebug);
+            SceneManager.RegisterScene("Noname_Level_Debug", BuildLevelDebug);
             SceneManager.RegisterScene("Noname_LetsPlay", BuildLetsPlay);
             RegisterDemoScenes();
         }

@@ -41,6 +41,8 @@ namespace Atomic.Entities
         private bool _installed;
         private bool _initialized;
         private bool _enabled;
+        /// <summary>Off when the owner drives the entity's ticks itself.</summary>
+        [SerializeField] private bool _useUnityLifecycle = true;
 
         private E Self => this as E;
 
@@ -197,9 +199,9 @@ namespace Atomic.Entities
         protected virtual void OnEnable() => Enable();
         protected virtual void OnDisable() => Disable();
         protected virtual void OnDestroy() => Dispose();
-        protected virtual void Update() => Tick(Time.deltaTime);
-        protected virtual void FixedUpdate() => FixedTick(Time.deltaTime);
-        protected virtual void LateUpdate() => LateTick(Time.deltaTime);
+        protected virtual void Update() { if (_useUnityLifecycle) Tick(Time.deltaTime); }
+        protected virtual void FixedUpdate() { if (_useUnityLifecycle) FixedTick(Time.deltaTime); }
+        protected virtual void LateUpdate() { if (_useUnityLifecycle) LateTick(Time.deltaTime); }
         protected virtual void OnDrawGizmos() => DrawGizmos();
     }
 }

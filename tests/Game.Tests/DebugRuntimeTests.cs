@@ -1,0 +1,208 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Host;
+using Solbetor.ExtCamera;
+using Solbetor.GNO.DebugRuntime;
+using Unity.Netcode;
+using Unity.Netcode.Transports.UTP;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The debug front end (004). Network tests use 127.0.0.1 only; a peer is the host program in a second process.</summary>
+    public class DebugRuntimeTests : IDisposable
+    {
+        private readonly LogCapture _log = new LogCapture();
+        private Process _peer;
+        private readonly StringBuilder _peerOut = new StringBuilder();
+
+        public DebugRuntimeTests()
+        {
+            foreach (var menu in UnityEngine.Object.FindObjectsByType<DebugMainMenu>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+                UnityEngine.Object.DestroyImmediate(menu.gameObject);
+        }
+
+        public void Dispose()
+        {
+            if (_peer != null && !_peer.HasExited) _peer.Kill();
+            _peer?.Dispose();
+            foreach (var menu in UnityEngine.Object.FindObjectsByType<DebugMainMenu>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+                UnityEngine.Object.DestroyImmediate(menu.gameObject);
+            _log.Dispose();
+        }
+
+        private void Input(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Assert.True(EngineLoop.Input(line));
+                EngineLoop.Frame();
+            }
+        }
+
+        private static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++) EngineLoop.Frame();
+        }
+
+        /// <summary>Runs frames until the condition holds, for at most the given real seconds.</summary>
+        private void Until(Func<bool> condition, double seconds = 15)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out; peer said:\n" + _peerOut + "\nlog:\n" + string.Join("\n", _log.Lines.TakeLast(30)));
+                EngineLoop.Frame();
+                System.Threading.Thread.Sleep(2);
+            }
+        }
+
+        private bool Shown(string text) => _log.Lines.Contains("[UI] " + text);
+
+        /// <summary>Starts the host program as a peer on the debug menu, fed these input lines.</summary>
+        private void Peer(params string[] lines)
+        {
+            var start = new ProcessStartInfo("dotnet", $"\"{typeof(Host.Program).Assembly.Location}\" Noname_MainMenu_Debug")
+            { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            _peer = Process.Start(start);
+            _peer.OutputDataReceived += (_, e) => { lock (_peerOut) _peerOut.AppendLine(e.Data); };
+            _peer.BeginOutputReadLine();
+            foreach (var line in lines) _peer.StandardInput.WriteLine(line);
+            _peer.StandardInput.Flush();
+        }
+
+        private bool PeerSaid(string text) { lock (_peerOut) return _peerOut.ToString().Contains(text); }
+
+        private static NetworkObject[] Players() => UnityEngine.Object.FindObjectsByType<NetworkObject>(FindObjectsSortMode.None).Where(o => o.IsSpawned).ToArray();
+
+        /// <summary>This process joins a LAN host run by the peer: browse, connect, wait for the peer to start the game.</summary>
+        private void JoinPeerHost(params string[] peerLater)
+        {
+            Peer(new[] { "click Multiplayer", "click Host", "click Start Host", "wait 240", "click Start Game" }.Concat(peerLater.Length > 0 ? peerLater : new[] { "wait 3600" }).ToArray());
+            Run.Host("Noname_MainMenu_Debug", 1);
+            Input("click Multiplayer", "click Client");
+            Until(() => Shown("[Connect]"));
+            Assert.Contains(_log.Lines, l => l.StartsWith("[UI] 127.0.0.1:47778   Noname_Level_Debug   1/16   Lobby"));
+            Input("click Connect");
+            Until(() => Shown("Waiting for Host…") && Shown("Players 2/16"));
+            Until(() => NetworkManager.Singleton.LocalClient.PlayerObject != null && Shown("Noname_Level_Debug   2/16"), 20);
+        }
+
+        [Fact]
+        public void MenuShowsScreensAndChecksConfiguration()
+        {
+            Run.Host("Noname_MainMenu_Debug", 2, "wait 1");
+            Assert.Equal(new[] { "[UI] Noname", "[UI] [Single Player]", "[UI] [Multiplayer]", "[UI] [Exit]" }, _log.Lines.Where(l => l.StartsWith("[UI]")));
+            Input("click Multiplayer", "click Character · Capsule", "click Host", "type 999", "click Start Host");
+            Assert.True(Shown("[Character · Cube]") && Shown("Max Players (2–16)") && Shown("Enter a player limit from 2 to 16."));
+            Assert.Null(NetworkManager.Singleton);
+
+            // A level missing from the build, then missing prefabs: play is refused with the reason shown.
+            var menu = UnityEngine.Object.FindFirstObjectByType<DebugMainMenu>();
+            var (local, network) = (menu.Get("localPlayerPrefab"), menu.Get("networkPlayerPrefab"));
+            foreach (var (level, prefabs, expected) in new[] { ("Nowhere", true, "Debug level 'Nowhere' is not in the build. Check the Debug Build Profile."),
+                ("Noname_Level_Debug", false, "Debug PlayerContext prefab references are missing.") })
+            {
+                UnityEngine.Object.DestroyImmediate(menu.gameObject);
+                var go = new GameObject("Debug Main Menu");
+                go.SetActive(false);
+                menu = go.AddComponent<DebugMainMenu>().Set("_levels", new[] { level })
+                    .Set("localPlayerPrefab", prefabs ? local : null).Set("networkPlayerPrefab", prefabs ? network : null);
+                go.SetActive(true);
+                Frames(1);
+                Assert.True(Shown(expected) && Shown("[Single Player] (disabled)"), expected);
+            }
+        }
+
+        [Fact]
+        public void SinglePlayerLoadsLevelSpawnsMovesCapturesCursorAndReturnsToMenu()
+        {
+            Run.Host("Noname_MainMenu_Debug", 1);
+            Input("click Single Player", "click Noname_Level_Debug");
+            Frames(150);
+            var player = UnityEngine.Object.FindFirstObjectByType<DebugPlayerContext>();
+            Assert.Equal("Noname_Level_Debug", SceneManager.GetActiveScene().name);
+            Assert.Equal(new Vector3(-3f, 0f, 0f), player.transform.position);
+            Assert.Equal(new Vector3(-3f, 1f, 0f), player.Character.transform.position);
+            Assert.NotNull(player.GetComponentInChildren<YuCaCameraManager>());
+            Assert.True(Shown("Noname_Level_Debug") && Shown("[Main Menu]"));
+            Assert.True(Cursor.lockState == CursorLockMode.Locked && !Cursor.visible);
+
+            Input("key w down");
+            Frames(59);
+            Input("key w up");
+            Assert.InRange(player.transform.position.z, 4.8f, 5.2f);
+
+            // Pause frees the cursor and stops movement; a click in the game view captures again.
+            Input("key escape down", "key escape up", "key w down");
+            Frames(30);
+            Input("key w up");
+            Assert.True(Cursor.visible && player.transform.position.z < 5.2f);
+            Input("press 900 500", "release");
+            Assert.True(Cursor.lockState == CursorLockMode.Locked && !Cursor.visible);
+
+            Input("click Main Menu");
+            Frames(3);
+            Assert.Equal("Noname_MainMenu_Debug", SceneManager.GetActiveScene().name);
+            Assert.True(player == null && Cursor.visible);
+            Assert.Equal("[UI] [Exit]", _log.Lines.Last());
+        }
+
+        [Fact]
+        public void HostingRunsLobbyApprovesStartsAndSpawnsBySlot()
+        {
+            Run.Host("Noname_MainMenu_Debug", 1);
+            Input("click Multiplayer", "click Host", "click Start Host");
+            Assert.True(Shown("Host Lobby") && Shown("127.0.0.1:47778") && Shown("Players 1/16") && Shown("[Start Game]"));
+            Peer("click Multiplayer", "click Client", "sleep 1500", "wait 1", "click Connect", "wait 3600");
+            Until(() => Shown("Players 2/16") && Shown("Host     ·     Client 1"));
+            Until(() => !_log.Lines.Last().Contains("(disabled)") && _log.Lines.Contains("[UI] [Start Game]"));
+            Input("click Start Game");
+            Until(() => Players().Length == 2);
+            Assert.Equal(new[] { (0ul, new Vector3(-3f, 0f, 0f)), (1ul, new Vector3(3f, 0f, 0f)) },
+                Players().OrderBy(p => p.OwnerClientId).Select(p => (p.OwnerClientId, p.transform.position)));
+            Assert.True(Shown("Noname_Level_Debug   2/16") && Shown("[Stop Host]"));
+            Until(() => PeerSaid("[UI] [Disconnect]"));
+        }
+
+        [Fact]
+        public void JoiningDiscoversConnectsAndGetsReady()
+        {
+            JoinPeerHost();
+            var own = Players().Single(p => p.OwnerClientId == NetworkManager.Singleton.LocalClientId);
+            Assert.Equal(1ul, own.OwnerClientId);
+            Assert.Equal(new Vector3(3f, 0f, 0f), own.transform.position);
+            Assert.Equal("capsule", own.GetComponent<DebugPlayerContext>().Character.name.Contains("Capsule") ? "capsule" : "?");
+            Assert.True(Shown("Noname_Level_Debug   2/16") && Cursor.lockState == CursorLockMode.Locked);
+        }
+
+        [Fact]
+        public void NetworkedMovementGoesThroughTheHost()
+        {
+            JoinPeerHost();
+            var own = Players().Single(p => p.OwnerClientId == 1);
+            Input("key w down");
+            Until(() => own.transform.position.z > 2f);
+            Input("key w up");
+            var at = own.transform.position.z;
+            Frames(60);
+            Assert.InRange(own.transform.position.z - at, 0f, 1.3f);
+            Assert.Equal(3f, own.transform.position.x, 3);
+        }
+
+        [Fact]
+        public void HostLeavingReturnsClientToMultiplayerAndTearsDown()
+        {
+            JoinPeerHost("wait 480", "click Stop Host", "wait 600");
+            Until(() => Shown("Host disconnected."), 20);
+            Frames(5);
+            Assert.Equal("Noname_MainMenu_Debug", SceneManager.GetActiveScene().name);
+            Assert.True(NetworkManager.Singleton == null && Players().Length == 0 && Shown("Multiplayer"));
+        }
+    }
+}
