@@ -4,6 +4,6 @@ namespace AtomicEntities.GameEntity.Elements
     {
         None,
         Default,
-        Attacker,
+        Attacker = Default,
     }
 }

@@ -22,6 +22,7 @@ namespace Host
             BuildLetsPlayEntities();
             BuildLetsPlayCarrying();
             BuildLetsPlayMotor();
+            BuildLetsPlayAi();
         }
 
         static partial void RegisterDemoScenes();
@@ -31,5 +32,6 @@ namespace Host
         static partial void BuildLetsPlayEntities();
         static partial void BuildLetsPlayCarrying();
         static partial void BuildLetsPlayMotor();
+        static partial void BuildLetsPlayAi();
     }
 }

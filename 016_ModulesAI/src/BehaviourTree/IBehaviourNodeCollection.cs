@@ -1,10 +1,11 @@
 namespace Modules.BehaviourTree
 {
     /// <summary>
-    /// The behaviour-tree nodes an entity runs. Declared here so the entity slot that holds them
-    /// compiles; the AI part gives it its members.
+    /// The behaviour-tree nodes an entity runs.
     /// </summary>
     public partial interface IBehaviourNodeCollection
     {
+        void Clear();
+        void Add(IBehaviourNode node);
     }
 }

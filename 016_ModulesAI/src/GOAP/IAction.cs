@@ -1,10 +1,15 @@
 namespace Modules.GOAP
 {
     /// <summary>
-    /// A step of a plan. Declared here so the entity slots that hold plans compile; the AI part
-    /// gives it its members.
+    /// A step of a plan: usable while its condition holds and its preconditions are met in the
+    /// state, it sets its effects at its cost.
     /// </summary>
     public partial interface IAction
     {
+        string Name { get; }
+        LocalState Preconditions { get; }
+        LocalState Effects { get; }
+        bool IsAvailable();
+        float GetCost();
     }
 }
