@@ -62,6 +62,10 @@ namespace AtomicEntities.PlayerContext.Elements
             _motor.OnAttachedRigidbody += OnAttachedRigidbody;
             _motor.OnDetachedRigidbody += OnDetachedRigidbody;
 
+            // The tracking target is reset on every enable, so the camera follows the motor's body
+            // after a respawn.
+            _cameraManager.SetTrackingTarget(_motor.transform);
+
             // Picks up a platform the motor already stands on, since the attach event has already
             // fired; only rigidbodies with an IYuKiAttachableRigidbody component qualify.
             var rigidbody = _motor.isActiveAndEnabled ? _motor.AttachedRigidbody : null;

@@ -15,6 +15,7 @@ namespace AtomicEntities.PlayerContext.Elements
         public override void Install(IPlayerContext context)
         {
             context.AddMountableCommand(new Command<IMountable>());
+            context.AddMountableProcessCommand(new Command<IMountableProcess>());
             context.AddBehaviour(new MountableInputBehaviour());
 
             context.AddBehaviour(new MountableProcessBehaviour(

@@ -31,6 +31,7 @@ namespace AtomicEntities.PlayerContext.Elements
         private IGameEntity _gameEntity;
         private IExpression<bool> _playerInputCondition;
         private ICommand<IMountable> _mountableCommand;
+        private ICommand<IMountableProcess> _mountableProcessCommand;
         /// <summary>
         /// Non-null only while a transition timer is running; a second command is refused until it
         /// clears.
@@ -62,6 +63,7 @@ namespace AtomicEntities.PlayerContext.Elements
             _gameEntity = context.GetGameEntity();
             _playerInputCondition = context.GetPlayerInputCondition();
             _mountableCommand = context.GetMountableCommand();
+            _mountableProcessCommand = context.GetMountableProcessCommand();
         }
 
         private bool CanProcess(IMountable mountable)
@@ -117,6 +119,7 @@ namespace AtomicEntities.PlayerContext.Elements
             _gameEntity = null;
             _playerInputCondition = null;
             _mountableCommand = null;
+            _mountableProcessCommand = null;
         }
 
         /// <summary>
@@ -280,6 +283,9 @@ namespace AtomicEntities.PlayerContext.Elements
                 _setMountedCameraView?.Invoke(false);
             }
 
+            // The completed process is passed on; handling it is left to the command registered in
+            // the context.
+            _mountableProcessCommand.Invoke(new MountableProcess(_tickMountable, _tickMountable.IsOccupied));
             _tickMountable = null;
             _transitionOccupant = null;
         }

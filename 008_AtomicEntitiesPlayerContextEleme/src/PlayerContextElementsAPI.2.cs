@@ -37,6 +37,11 @@ namespace AtomicEntities.PlayerContext.Elements
         /// </summary>
         public static readonly ValueKey<IPlayerContext, ICommand<IMountable>>
             MountableCommand = new ValueKey<IPlayerContext, ICommand<IMountable>>("MountableCommand");
+        /// <summary>
+        /// Command that receives each completed mount or dismount process.
+        /// </summary>
+        public static readonly ValueKey<IPlayerContext, ICommand<IMountableProcess>>
+            MountableProcessCommand = new ValueKey<IPlayerContext, ICommand<IMountableProcess>>("MountableProcessCommand");
     }
 }
 
@@ -298,6 +303,45 @@ namespace AtomicEntities.PlayerContext.Elements
         public static void SetMountableCommand(this IPlayerContext entity, ICommand<IMountable> value)
         {
             entity.SetValue(MountableCommand.Id, value);
+        }
+    }
+
+    public static partial class PlayerContextElementsAPI
+    {
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public static ICommand<IMountableProcess> GetMountableProcessCommand(this IPlayerContext entity)
+        {
+            return entity.GetValue<ICommand<IMountableProcess>>(MountableProcessCommand.Id);
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public static bool TryGetMountableProcessCommand(this IPlayerContext entity, out ICommand<IMountableProcess> value)
+        {
+            return entity.TryGetValue(MountableProcessCommand.Id, out value);
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public static void AddMountableProcessCommand(this IPlayerContext entity, ICommand<IMountableProcess> value)
+        {
+            entity.AddValue(MountableProcessCommand.Id, value);
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public static bool HasMountableProcessCommand(this IPlayerContext entity)
+        {
+            return entity.HasValue(MountableProcessCommand.Id);
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public static bool DelMountableProcessCommand(this IPlayerContext entity)
+        {
+            return entity.DelValue(MountableProcessCommand.Id);
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public static void SetMountableProcessCommand(this IPlayerContext entity, ICommand<IMountableProcess> value)
+        {
+            entity.SetValue(MountableProcessCommand.Id, value);
         }
     }
 }
