@@ -11,6 +11,11 @@ namespace Solbetor.Core
         CanJump = 4
     }
 
+    public static class YuCoCapabilityMechanicFlagsExtensions
+    {
+        public static YuCoCapabilityMechanicFlags ExtAdd(this YuCoCapabilityMechanicFlags flags, YuCoCapabilityMechanicFlags add) => flags | add;
+    }
+
     /// <summary>
     /// The mechanics an entity may use right now.
     /// </summary>
