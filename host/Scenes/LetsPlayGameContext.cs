@@ -43,8 +43,8 @@ namespace Host
                 SpawnPoint(spawnPoints, "SpawnPoint1", new Vector3(4f, 0f, -4f), -90f),
             });
 
-            // The player's installers (008) join this prefab when the player comes into the build.
             var playerContext = EngineLoop.CreatePrefab("PlayerContext").AddComponent<ScenePlayerContext>();
+            LetsPlayPlayer.Install(playerContext.gameObject);
 
             var context = new GameObject("GameContext");
             context.AddComponent<DiAudioSystemInstaller>().Set("_audioSystem", audioSystem).Set("_audioBanks", new[] { bank });

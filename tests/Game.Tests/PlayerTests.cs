@@ -1,0 +1,118 @@
+using System.Linq;
+using AtomicEntities.GameEntity.Core;
+using AtomicEntities.GameEntity.Elements;
+using AtomicEntities.PlayerContext.Core;
+using AtomicEntities.PlayerContext.Elements;
+using Solbetor.ExtCamera;
+using Solbetor.ExtInput;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The player of Noname_LetsPlay: spawned by its context at spawn point 0, driven by keys and mouse, riding the cart.</summary>
+    public class PlayerTests
+    {
+        private const string Ready = "wait 20";
+        private const string Transition = "wait 40"; // past the cart's 0.5 s mount or dismount
+
+        private static LogCapture Play(params string[] lines)
+        {
+            var log = new LogCapture();
+            Run.Host("Noname_LetsPlay", lines.Sum(l => l.StartsWith("wait ") ? int.Parse(l.Substring(5)) : 1), lines);
+            return log;
+        }
+
+        private static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++) EngineLoop.Frame();
+        }
+
+        private static ScenePlayerContext Context => Object.FindFirstObjectByType<ScenePlayerContext>();
+        private static Transform Player => Context.GetGameEntity().GetTransform();
+        private static Transform Camera => UnityEngine.Camera.main.transform;
+        private static YuCaCameraView View => Context.GetCameraManager().CameraView;
+        private static IMountable Cart => GameObject.Find("Cart").GetComponent<SceneGameEntity>().GetMountable();
+
+        private static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.01f, $"{expected} != {actual}");
+
+        [Fact]
+        public void KeysMoveThePlayerThroughItsIntentAndTheMouseTurnsTheCamera()
+        {
+            Play(Ready, "key D down", "wait 30", "key D up", "wait 30");
+            Assert.True(Player.position.x > 1.5f);
+            Assert.Equal(-4f, Player.position.z, 2);
+
+            EngineLoop.Input("mouse 100 0");
+            Frames(30);
+            Assert.Equal(20f, Camera.eulerAngles.y, 1);
+            // The player faces where the camera looks (the follower view).
+            Assert.Equal(20f, Player.eulerAngles.y, 0);
+        }
+
+        [Fact]
+        public void ThePlayerAndItsCameraSpawnAtSpawnPointZeroAndTheCameraTurnsWithThePlatform()
+        {
+            Play(Ready);
+            Near(new Vector3(0f, 0f, -4f), Player.position);
+            Assert.Equal("Player", Player.tag);
+            var manager = Context.GetCameraManager();
+            Assert.Same(Context.transform, manager.transform.parent);
+            Assert.NotNull(manager.GetComponent<MotorCameraBinding>());
+            // The camera follows the motor's body: 1.6 m up, 4 m behind, pitched 15°.
+            Near(Vector3.up * 1.6f - Quaternion.Euler(15f, 0f, 0f) * Vector3.forward * 4f, Camera.position - Player.position);
+
+            // Standing on the cart (a kinematic body) binds the camera's rotation to it.
+            var cart = GameObject.Find("Cart").GetComponent<Rigidbody>();
+            Context.GetGameEntity().GetHumanMotor().Motor.SetTransformPositionAndRotation(new Vector3(0f, 0.8f, -2f), Quaternion.identity);
+            Frames(5);
+            cart.rotation = Quaternion.Euler(0f, 90f, 0f);
+            Frames(5);
+            Assert.Equal(90f, Camera.eulerAngles.y, 1);
+        }
+
+        [Fact]
+        public void InteractMountsTheSelectedCartAndDismountsFromIt()
+        {
+            using var log = Play(Ready, "key E down", Transition, "key E up");
+            Assert.Equal(YuCaCameraView.MountedFollower, View);
+            Assert.Same(Context.GetGameEntity(), Cart.Occupant);
+            Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
+
+            EngineLoop.Input("key E down");
+            Frames(40);
+            EngineLoop.Input("key E up");
+            Assert.Equal(YuCaCameraView.Follower, View);
+            Assert.Null(Cart.Occupant);
+            Near(new Vector3(1.2f, 0f, -2f), Player.position);
+            Assert.Equal(new[] { "ProcessBegin", "ProcessComplete", "ProcessBegin", "ProcessComplete" }, log.Lines.Where(l => l.StartsWith("Process")));
+        }
+
+        [Fact]
+        public void InputIsBlockedWhileMountedAndInTheUiMap()
+        {
+            Play(Ready, "key E down", Transition, "key E up", "key W down", "wait 30", "key W up");
+            Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
+
+            // Disabling the context ends the ride: the cart is free and the camera follows again.
+            var context = Context;
+            context.gameObject.SetActive(false);
+            Assert.Null(Cart.Occupant);
+            Assert.Equal(YuCaCameraView.Follower, context.GetCameraManager().CameraView);
+
+            Play(Ready);
+            YuInInput.PlayerDefault.SwitchMapToUI();
+            try
+            {
+                EngineLoop.Input("key W down");
+                Frames(30);
+                Assert.Equal(-4f, Player.position.z, 2);
+            }
+            finally
+            {
+                YuInInput.PlayerDefault.SwitchMapToPlayer();
+                EngineLoop.Input("key W up");
+            }
+        }
+    }
+}
