@@ -58,9 +58,17 @@ namespace Solbetor.ExtInput
         private void SwitchMap(bool player)
         {
             foreach (var action in _player)
-                if (player) action.Enable(); else action.Disable();
-            if (player) { UI.Click.Disable(); UI.Point.Disable(); }
-            else { UI.Click.Enable(); UI.Point.Enable(); }
+                Switch(action, player);
+            Switch(UI.Click, !player);
+            Switch(UI.Point, !player);
+        }
+
+        private static void Switch(InputAction action, bool enable)
+        {
+            if (enable)
+                action.Enable();
+            else
+                action.Disable();
         }
 
         private static InputAction Key(string key) => new InputAction(key, InputActionType.Button, "<Keyboard>/" + key);
