@@ -1,18 +1,39 @@
+using Solbetor.ExtCamera;
 using AtomicEntities.PlayerContext.Core;
+using Atomic.Elements;
+using Atomic.Entities;
+using AtomicEntities.GameEntity.Elements;
 
 namespace AtomicEntities.PlayerContext.Elements
 {
     /// <summary>
-    /// Context 의존성 주입용 MountableInstaller
+    /// Registers the mountable command and its two behaviours; the process behaviour receives a
+    /// callback that swaps the camera view.
     /// </summary>
-    public sealed class MountableInstaller : PlayerContextInstaller
+    public sealed class MountableInstaller : ScenePlayerContextInstaller
     {
         public override void Install(IPlayerContext context)
         {
-            // Input starts mounting, and the process behaviour forwards completion. Both read
-            // their dependencies from the same context.
+            context.AddMountableCommand(new Command<IMountable>());
+            context.AddMountableProcessCommand(new Command<IMountableProcess>());
             context.AddBehaviour(new MountableInputBehaviour());
-            context.AddBehaviour(new MountableProcessBehaviour());
+
+            context.AddBehaviour(new MountableProcessBehaviour(
+                isMounted =>
+                {
+                    // The camera manager is looked up on each call, so it only has to be present
+                    // in the context by the time a transition completes.
+                    var cameraManager = context.GetCameraManager();
+
+                    cameraManager.SetCameraView(
+                        isMounted
+                            ? YuCaCameraView.MountedFollower
+                            : YuCaCameraView.Follower);
+
+                    // Realigning after the view switch keeps the new view facing the character's
+                    // forward direction.
+                    cameraManager.AlignCameraToCharacterForward();
+                }));
         }
     }
 }

@@ -1,18 +1,27 @@
-using AtomicEntities.PlayerContext.Core;
+using UnityEngine;
+using Solbetor.Core;
+using AtomicEntities.GameEntity.Core;
+using AtomicEntities.GameEntity.Elements;
+using Solbetor.ExtCamera;
 
 namespace AtomicEntities.PlayerContext.Elements
 {
-    /// <summary>
-    /// 스폰 유스케이스
-    /// </summary>
-    public sealed class SpawnUseCase : IPlayerContextBehaviour,
-                                       IPlayerContextEnable
+    public static class SpawnUseCase
     {
-        public void Enable(IPlayerContext context)
+        public static IGameEntity SpawnGameEntity(SceneGameEntity prefabGameEntity, Transform parent)
         {
-            // The spawn manager must have been set in the context before Enable runs.
-            var spawnManager = context.GetSpawnManager();
-            spawnManager.Enable();
+            // Spawned at the parent's position and rotation, then parented to it.
+            SceneGameEntity gameEntity = YuCoDi.Instantiate(prefabGameEntity, parent.position, parent.rotation, parent, YuCoInstantiateMode.PARENT);
+            // Installs the entity here only when the parent is inactive in the hierarchy.
+            gameEntity.TryInstallIfParentNotActiveInHierarchy(parent);
+            // Tags the entity's transform object as "Player".
+            gameEntity.GetTransform().gameObject.tag = "Player";
+            return gameEntity;
+        }
+
+        public static YuCaCameraManager SpawnCameraManager(YuCaCameraManager prefabCameraManager, Transform parent)
+        {
+            return YuCoDi.Instantiate(prefabCameraManager, parent, YuCoInstantiateMode.PARENT);
         }
     }
 }

@@ -23,6 +23,7 @@ namespace Host
             BuildLetsPlayEntities();
             BuildLetsPlayCarrying();
             BuildLetsPlayMotor();
+            BuildLetsPlayAi();
         }
 
         static partial void RegisterDemoScenes();
@@ -32,5 +33,6 @@ namespace Host
         static partial void BuildLetsPlayEntities();
         static partial void BuildLetsPlayCarrying();
         static partial void BuildLetsPlayMotor();
+        static partial void BuildLetsPlayAi();
     }
 }
