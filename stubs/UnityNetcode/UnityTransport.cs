@@ -43,6 +43,7 @@ namespace Unity.Netcode.Transports.UTP
             try
             {
                 m_Listener = new Socket(ep.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                m_Listener.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 m_Listener.Bind(ep);
                 m_Listener.Listen(16);
                 return true;

@@ -21,18 +21,26 @@ namespace Game.Tests
         private Process _peer;
         private readonly StringBuilder _peerOut = new StringBuilder();
 
-        public DebugRuntimeTests()
+        public DebugRuntimeTests() => Clear();
+
+        /// <summary>Menus and network managers outlive scene loads: each test starts without them.</summary>
+        private static void Clear()
         {
             foreach (var menu in UnityEngine.Object.FindObjectsByType<DebugMainMenu>(FindObjectsInactive.Include, FindObjectsSortMode.None))
                 UnityEngine.Object.DestroyImmediate(menu.gameObject);
+            foreach (var network in UnityEngine.Object.FindObjectsByType<NetworkManager>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+                UnityEngine.Object.DestroyImmediate(network.gameObject);
         }
 
         public void Dispose()
         {
             if (_peer != null && !_peer.HasExited) _peer.Kill();
+            _peer?.WaitForExit(5000);
             _peer?.Dispose();
-            foreach (var menu in UnityEngine.Object.FindObjectsByType<DebugMainMenu>(FindObjectsInactive.Include, FindObjectsSortMode.None))
-                UnityEngine.Object.DestroyImmediate(menu.gameObject);
+            Clear();
+            Solbetor.ExtInput.YuInInput.PlayerDefault.SwitchMapToPlayer();
+            Cursor.visible = true;
+            Cursor.lockState = CursorLockMode.None;
             _log.Dispose();
         }
 
@@ -177,7 +185,7 @@ namespace Game.Tests
             var own = Players().Single(p => p.OwnerClientId == NetworkManager.Singleton.LocalClientId);
             Assert.Equal(1ul, own.OwnerClientId);
             Assert.Equal(new Vector3(3f, 0f, 0f), own.transform.position);
-            Assert.Equal("capsule", own.GetComponent<DebugPlayerContext>().Character.name.Contains("Capsule") ? "capsule" : "?");
+            Assert.StartsWith("Debug Capsule", own.GetComponent<DebugPlayerContext>().Character.name);
             Assert.True(Shown("Noname_Level_Debug   2/16") && Cursor.lockState == CursorLockMode.Locked);
         }
 
@@ -203,6 +211,51 @@ namespace Game.Tests
             Frames(5);
             Assert.Equal("Noname_MainMenu_Debug", SceneManager.GetActiveScene().name);
             Assert.True(NetworkManager.Singleton == null && Players().Length == 0 && Shown("Multiplayer"));
+        }
+
+        /// <summary>Connects a bare client with this join request; returns the host's reason, or "" once admitted.</summary>
+        private string Join(string sessionId, string characterId)
+        {
+            var go = new GameObject("Raw Client");
+            var client = go.AddComponent<NetworkManager>();
+            var transport = go.AddComponent<UnityTransport>();
+            transport.SetConnectionData(true, "127.0.0.1", 47778, null);
+            client.NetworkConfig = new NetworkConfig { NetworkTransport = transport, ConnectionData = Encoding.UTF8.GetBytes($"{{\"sessionId\":\"{sessionId}\",\"characterId\":\"{characterId}\"}}") };
+            Assert.True(client.StartClient());
+            Until(() => !client.IsListening || client.LocalClientId != 0);
+            return client.DisconnectReason;
+        }
+
+        [Fact]
+        public void ApprovalRejectsStaleSessionUnknownCharacterAndFullSession()
+        {
+            Run.Host("Noname_MainMenu_Debug", 1);
+            Input("click Multiplayer", "click Host", "type 2", "click Start Host");
+            var session = UnityEngine.Object.FindFirstObjectByType<DebugMainMenu>().Get("_session");
+            var info = session.GetType().GetProperty("Info").GetValue(session);
+            var id = (string)info.GetType().GetField("id").GetValue(info);
+            Assert.Equal("Session changed. Search again.", Join("0123", "capsule"));
+            Assert.Equal("Invalid Debug character selection or incompatible client.", Join(id, "dragon"));
+            Assert.Equal("", Join(id, "cube"));
+            Until(() => Shown("Players 2/2"));
+            Assert.Equal("Session Full", Join(id, "capsule"));
+        }
+
+        [Fact]
+        public void DiscoveryAndHostingRefuseAnAddressOffLoopback()
+        {
+            var address = typeof(DebugMainMenu).Assembly.GetType("Solbetor.GNO.DebugRuntime.DebugLanDiscovery").GetField("Address", BindingFlags.Static | BindingFlags.NonPublic);
+            address.SetValue(null, "192.168.1.20");
+            try
+            {
+                Run.Host("Noname_MainMenu_Debug", 1);
+                Input("click Multiplayer", "click Client");
+                Assert.True(Shown("LAN discovery address '192.168.1.20' is not a loopback address.") && Shown("Multiplayer"));
+                Input("click Host", "click Start Host");
+                Assert.Equal(2, _log.Lines.Count(l => l == "[UI] LAN discovery address '192.168.1.20' is not a loopback address."));
+                Assert.Null(NetworkManager.Singleton);
+            }
+            finally { address.SetValue(null, "127.0.0.1"); }
         }
     }
 }
