@@ -32,7 +32,7 @@ namespace Game.LetsPlay
 		public const string MusicMiniGameEvent = "LetsPlay.Music_MiniGame";
 	}
 	
-	public sealed class LetsPlayAudioPlayer : YuCoSingleton<LetsPlayAudioPlayer>
+	public sealed class LetsPlayAudioPlayer : YuCoSingletonBase<LetsPlayAudioPlayer>
 	{
 		private readonly YuGfGamePlayEventBusListener _eventBus = new();
 		[UnityEngine.SerializeField] private AudioEventPlayer _audioEventPlayer;

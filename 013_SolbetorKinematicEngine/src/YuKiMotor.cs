@@ -66,12 +66,13 @@ namespace Solbetor.Kinematic.Engine
         }
 
         /// <summary>
-        /// Places the motor at once; the velocity is kept. Interpolation is always bypassed here, the
-        /// flag is kept for the callers' form.
+        /// Places the motor at once; the velocity is kept, the ground is the one touched there. Interpolation
+        /// is always bypassed here, the flag is kept for the callers' form.
         /// </summary>
         public void SetTransformPositionAndRotation(Vector3 position, Quaternion rotation, bool bypassInterpolation = true)
         {
             transform.SetPositionAndRotation(position, rotation);
+            GroundingStatus = ProbeGround(false);
             if (AttachedRigidbody)
                 (_bodyPosition, _bodyRotation) = (AttachedRigidbody.position, AttachedRigidbody.rotation);
         }

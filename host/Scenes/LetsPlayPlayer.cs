@@ -70,6 +70,7 @@ namespace Host
                 (typeof(SelectInstaller), "_select", new Select()),
                 (typeof(PlayerIntentResolverInstaller), null, null),
                 (typeof(InteractSelectedInstaller), "_interactSelected", new InteractSelected()),
+                (typeof(InteractZoneInstaller), "_interactZone", new InteractZone().Set("_capsuleCollider", capsule)),
                 (typeof(CarrierInstaller), "_carrier", carrier));
             player.GetComponent<CarrierInstaller>().Set("_trajectoryPreview", preview);
             return player.GetComponent<SceneGameEntity>();

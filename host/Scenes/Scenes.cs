@@ -23,6 +23,7 @@ namespace Host
             BuildLetsPlayCarrying();
             BuildLetsPlayMotor();
             BuildLetsPlayAi();
+            BuildLetsPlaySession();
         }
 
         static partial void RegisterDemoScenes();
@@ -33,5 +34,6 @@ namespace Host
         static partial void BuildLetsPlayCarrying();
         static partial void BuildLetsPlayMotor();
         static partial void BuildLetsPlayAi();
+        static partial void BuildLetsPlaySession();
     }
 }
