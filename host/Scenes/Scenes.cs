@@ -24,6 +24,7 @@ namespace Host
             BuildLetsPlayCarrying();
             BuildLetsPlayMotor();
             BuildLetsPlayAi();
+            BuildLetsPlaySession();
         }
 
         static partial void RegisterDemoScenes();
@@ -34,5 +35,6 @@ namespace Host
         static partial void BuildLetsPlayCarrying();
         static partial void BuildLetsPlayMotor();
         static partial void BuildLetsPlayAi();
+        static partial void BuildLetsPlaySession();
     }
 }
