@@ -69,13 +69,16 @@ namespace Game.Tests
             using var log = Play("wait 20", "pickup", Hold, "charge", "wait 100", "throw");
             var body = CrateBody;
             var start = body.linearVelocity;
-            var time = Time.fixedTime;
+            var steps = 0;
+            void Step() => steps++;
+            EngineLoop.AfterFixedUpdate += Step;
             Frames(12);
+            EngineLoop.AfterFixedUpdate -= Step;
 
             Assert.Contains("Porter throws with force 4.0", log.Lines);
             Assert.False(Carrier.IsCarried);
             Assert.Equal(4f * Mathf.Cos(30f * Mathf.Deg2Rad), body.linearVelocity.z, 3);
-            Assert.Equal(start.y - 9.81f * (Time.fixedTime - time), body.linearVelocity.y, 3);
+            Assert.Equal(start.y - 9.81f * steps * Time.fixedDeltaTime, body.linearVelocity.y, 3);
             Frames(40);
             Assert.Equal("Crate hits CarryingFloor", log.Lines.Last(l => l.StartsWith("Crate")));
             Assert.InRange(Crate.position.z, 2.5f, 3.5f);
