@@ -67,6 +67,7 @@ namespace Host
                 (typeof(HumanMotorInstaller), "_humanAnimator", animator),
                 (typeof(HumanMotorUpdateInstaller), "_motorUpdateSource", player),
                 (typeof(ControlInstaller), "_control", new Control()),
+                (typeof(HealthInstaller), "_health", new Health()),
                 (typeof(SelectInstaller), "_select", new Select()),
                 (typeof(PlayerIntentResolverInstaller), null, null),
                 (typeof(InteractSelectedInstaller), "_interactSelected", new InteractSelected()),
