@@ -8,6 +8,8 @@ using Solbetor.Kinematic.Engine;
 using UnityEngine;
 using UnityEngine.Events;
 
+using static Host.SceneParts;
+
 namespace Host
 {
     public static partial class Scenes
@@ -92,24 +94,5 @@ namespace Host
 
         private static EntityPhysicSensorInstaller Sensor(float radius) =>
             new EntityPhysicSensorInstaller().Set("_layerMask", (LayerMask)~0).Set("_radius", new Const<float>(radius));
-
-        private static GameObject Entity(string name, Vector3 position)
-        {
-            var go = new GameObject(name);
-            go.transform.position = position;
-            go.AddComponent<TransformInstaller>().Set("_transform", go.transform).Set("_elements", new TransformElementsInstaller());
-            return go;
-        }
-
-        /// <summary>Adds installers in order, each with its serialized fields set (a name, a value, and on), then the entity.</summary>
-        internal static void Installers(GameObject go, params (Type type, object[] fields)[] installers)
-        {
-            foreach (var (type, fields) in installers)
-            {
-                var installer = go.AddComponent(type);
-                for (var i = 0; fields != null && i < fields.Length; i += 2) installer.Set((string)fields[i], fields[i + 1]);
-            }
-            go.AddComponent<SceneGameEntity>();
-        }
     }
 }

@@ -8,6 +8,8 @@ using Solbetor.ExtInput;
 using Solbetor.Kinematic.Engine;
 using UnityEngine;
 
+using static Host.SceneParts;
+
 namespace Host
 {
     public static partial class Scenes
@@ -110,33 +112,6 @@ namespace Host
                 if (attack) aim = attack = false;
             };
             EngineLoop.BeforeFrame += s_sendIntent;
-        }
-
-        private static GameObject Entity(string name, Vector3 position)
-        {
-            var go = new GameObject(name);
-            go.transform.position = position;
-            go.AddComponent<TransformInstaller>().Set("_transform", go.transform).Set("_elements", new TransformElementsInstaller());
-            return go;
-        }
-
-        private static Transform Child(GameObject parent, string name, Vector3 local)
-        {
-            var child = new GameObject(name).transform;
-            child.SetParent(parent.transform, false);
-            child.localPosition = local;
-            return child;
-        }
-
-        /// <summary>Adds installers in order, each with its serialized fields set (a name, a value, and on), then the entity.</summary>
-        private static void Installers(GameObject go, params (Type type, object[] fields)[] installers)
-        {
-            foreach (var (type, fields) in installers)
-            {
-                var installer = go.AddComponent(type);
-                for (var i = 0; fields != null && i < fields.Length; i += 2) installer.Set((string)fields[i], fields[i + 1]);
-            }
-            go.AddComponent<SceneGameEntity>();
         }
     }
 }

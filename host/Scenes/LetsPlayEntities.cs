@@ -8,6 +8,8 @@ using Solbetor.Core;
 using UnityEngine;
 using UnityEngine.Events;
 
+using static Host.SceneParts;
+
 namespace Host
 {
     public static partial class Scenes
@@ -98,25 +100,6 @@ namespace Host
                 return true;
             };
             EngineLoop.InputHandlers.Add(s_interactInput);
-        }
-
-        private static GameObject Entity(string name, Vector3 position)
-        {
-            var go = new GameObject(name);
-            go.transform.position = position;
-            go.AddComponent<TransformInstaller>().Set("_transform", go.transform).Set("_elements", new TransformElementsInstaller());
-            return go;
-        }
-
-        /// <summary>Adds installers in order, each with its one serialized field set.</summary>
-        private static void Installers(GameObject go, params (Type type, string field, object value)[] installers)
-        {
-            foreach (var (type, field, value) in installers)
-            {
-                var installer = go.AddComponent(type);
-                if (field != null) installer.Set(field, value);
-            }
-            go.AddComponent<SceneGameEntity>();
         }
 
         private static T Zone<T>(string name, Vector3 position) where T : BaseInteractableZone

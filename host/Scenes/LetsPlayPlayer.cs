@@ -11,6 +11,8 @@ using Unity.Cinemachine;
 using UnityEngine;
 using PlayerElements = AtomicEntities.PlayerContext.Elements;
 
+using static Host.SceneParts;
+
 namespace Host
 {
     internal static class LetsPlayPlayer
@@ -75,32 +77,6 @@ namespace Host
                 (typeof(CarrierInstaller), "_carrier", carrier));
             player.GetComponent<CarrierInstaller>().Set("_trajectoryPreview", preview);
             return player.GetComponent<SceneGameEntity>();
-        }
-
-        private static GameObject Entity(GameObject go, Vector3 position)
-        {
-            go.transform.position = position;
-            go.AddComponent<TransformInstaller>().Set("_transform", go.transform).Set("_elements", new TransformElementsInstaller());
-            return go;
-        }
-
-        private static Transform Child(GameObject parent, string name, Vector3 local)
-        {
-            var child = new GameObject(name).transform;
-            child.SetParent(parent.transform, false);
-            child.localPosition = local;
-            return child;
-        }
-
-        /// <summary>Adds installers in order, each with its one serialized field set, then the entity.</summary>
-        private static void Installers(GameObject go, params (Type type, string field, object value)[] installers)
-        {
-            foreach (var (type, field, value) in installers)
-            {
-                var installer = go.AddComponent(type);
-                if (field != null) installer.Set(field, value);
-            }
-            go.AddComponent<SceneGameEntity>();
         }
     }
 }

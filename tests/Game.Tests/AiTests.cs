@@ -19,11 +19,6 @@ namespace Game.Tests
         private static SceneGameEntity Enemy => GameObject.Find("Enemy").GetComponent<SceneGameEntity>();
         private static string Plan => string.Join(", ", Enemy.GetAiGoapActionList().Value.Select(a => a.Name));
 
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
-
         /// <summary>Opens the scene; with a player, a stand-in as the enemy expects one (damageable, with an active transfer) stands at (0, 0, 40).</summary>
         private static LogCapture Play(int frames, bool player)
         {
@@ -41,7 +36,7 @@ namespace Game.Tests
                 go.AddComponent<SceneGameEntity>();
                 go.SetActive(true);
             }
-            Frames(frames);
+            Run.Frames(frames);
             return log;
         }
 
@@ -81,14 +76,14 @@ namespace Game.Tests
             Assert.InRange(Enemy.transform.position.z, 32f, 33.5f);
             Assert.Contains("Enemy picks up the ball", log.Lines);
 
-            Frames(180);
+            Run.Frames(180);
             Assert.Equal(new[] { "Enemy picks up the ball", "Enemy throws the ball", "Ball hits Player" },
                 log.Lines.Where(l => l.StartsWith("Enemy picks") || l.StartsWith("Enemy throws") || l.StartsWith("Ball hits P")).Take(3));
             Assert.Equal(0f, Vector3.Angle(Enemy.transform.forward, Vector3.forward), 0);
 
             using var idle = Play(120, player: false);
             var position = Enemy.transform.position;
-            Frames(60);
+            Run.Frames(60);
             Assert.Equal("IdleAction", Plan);
             Assert.Equal(position, Enemy.transform.position);
         }

@@ -11,18 +11,6 @@ namespace Game.Tests
     {
         private const string Hold = "wait 40"; // past the crate's 0.5 s block after a pickup
 
-        /// <summary>Runs the scene through the input lines, one frame a line and N a wait.</summary>
-        private static LogCapture Play(params string[] lines)
-        {
-            var log = new LogCapture();
-            Run.Host("Noname_LetsPlay", lines.Sum(l => l.StartsWith("wait ") ? int.Parse(l.Substring(5)) : 1), lines);
-            return log;
-        }
-
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
 
         private static Carrier Carrier => (Carrier)GameObject.Find("Porter").GetComponent<SceneGameEntity>().GetCarrier();
         private static Transform Crate => GameObject.Find("Crate").transform;
@@ -32,7 +20,7 @@ namespace Game.Tests
         [Fact]
         public void PickupPutsTheCrateOnTheHoldPoint()
         {
-            using var log = Play("wait 20", "pickup", "wait 2");
+            using var log = Run.LetsPlay("wait 20", "pickup", "wait 2");
 
             Assert.Contains("Porter picks up the crate", log.Lines);
             Assert.Equal("HoldPoint", Crate.parent.name);
@@ -43,7 +31,7 @@ namespace Game.Tests
         [Fact]
         public void DropLetsTheCrateFallToTheFloor()
         {
-            using var log = Play("wait 20", "pickup", Hold, "drop", "wait 60");
+            using var log = Run.LetsPlay("wait 20", "pickup", Hold, "drop", "wait 60");
 
             Assert.False(Carrier.IsCarried);
             Assert.Null(Crate.parent);
@@ -56,7 +44,7 @@ namespace Game.Tests
         [Fact]
         public void HoldingAimChargesTheThrowOverItsDuration()
         {
-            using var log = Play("wait 20", "pickup", Hold, "charge", "wait 44");
+            using var log = Run.LetsPlay("wait 20", "pickup", Hold, "charge", "wait 44");
 
             Assert.True(Carrier.IsThrowCharging);
             Assert.Equal(0.5f, Carrier.ThrowChargeNormalized, 1);
@@ -66,20 +54,20 @@ namespace Game.Tests
         [Fact]
         public void ThrownCrateFliesUnderGravity()
         {
-            using var log = Play("wait 20", "pickup", Hold, "charge", "wait 100", "throw");
+            using var log = Run.LetsPlay("wait 20", "pickup", Hold, "charge", "wait 100", "throw");
             var body = CrateBody;
             var start = body.linearVelocity;
             var steps = 0;
             void Step() => steps++;
             EngineLoop.AfterFixedUpdate += Step;
-            Frames(12);
+            Run.Frames(12);
             EngineLoop.AfterFixedUpdate -= Step;
 
             Assert.Contains("Porter throws with force 4.0", log.Lines);
             Assert.False(Carrier.IsCarried);
             Assert.Equal(4f * Mathf.Cos(30f * Mathf.Deg2Rad), body.linearVelocity.z, 3);
             Assert.Equal(start.y - 9.81f * steps * Time.fixedDeltaTime, body.linearVelocity.y, 3);
-            Frames(40);
+            Run.Frames(40);
             Assert.Equal("Crate hits CarryingFloor", log.Lines.Last(l => l.StartsWith("Crate")));
             Assert.InRange(Crate.position.z, 2.5f, 3.5f);
         }
@@ -87,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void PreviewShowsWhereTheChargedThrowLands()
         {
-            Play("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100").Dispose();
+            Run.LetsPlay("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100").Dispose();
             var line = GameObject.Find("Trajectory").GetComponent<LineRenderer>();
             var marker = GameObject.Find("TrajectoryHit");
 
@@ -95,14 +83,14 @@ namespace Game.Tests
             Assert.Equal(marker.transform.position, line.GetPosition(line.positionCount - 1));
             Assert.Equal(22.5f, marker.transform.position.x, 2);
             Assert.True(marker.transform.forward.x < 0f);
-            Play("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100", "throw", "wait 1").Dispose();
+            Run.LetsPlay("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100", "throw", "wait 1").Dispose();
             Assert.False(GameObject.Find("Trajectory").GetComponent<LineRenderer>().enabled);
         }
 
         [Fact]
         public void StationGivesItsCargoToTheHeadAndTakesItBack()
         {
-            using var log = Play("turn 90", "wait 20", "hold", "wait 35", "unhold", "wait 2", "hold", "wait 305");
+            using var log = Run.LetsPlay("turn 90", "wait 20", "hold", "wait 35", "unhold", "wait 2", "hold", "wait 305");
 
             Assert.Equal(new[] { "Station holds its cargo", "Station is empty", "Porter takes the cargo from Station", "Station holds its cargo", "Porter puts the cargo into Station" },
                 log.Lines.Where(l => l.Contains("Station")));
@@ -113,7 +101,7 @@ namespace Game.Tests
         [Fact]
         public void ThrownCrateDisarmsTheStation()
         {
-            using var log = Play("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100", "throw", "wait 40");
+            using var log = Run.LetsPlay("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100", "throw", "wait 40");
 
             Assert.Contains("Crate hits Station", log.Lines);
             Assert.False(Station.IsActive);
@@ -123,13 +111,13 @@ namespace Game.Tests
         [Fact]
         public void CarrierKeepsTheCrateWhileBlockedAndLetsGoOnTeardown()
         {
-            using var log = Play("wait 20", "pickup", "wait 5", "drop", "wait 2");
+            using var log = Run.LetsPlay("wait 20", "pickup", "wait 5", "drop", "wait 2");
             var carrier = Carrier;
             var crate = Crate;
             Assert.True(carrier.IsCarried);
 
             GameObject.Find("Porter").SetActive(false);
-            Frames(40);
+            Run.Frames(40);
             Assert.False(carrier.IsCarried);
             Assert.Null(crate.parent);
             Assert.False(crate.GetComponent<Rigidbody>().isKinematic);
@@ -140,21 +128,21 @@ namespace Game.Tests
         [Fact]
         public void StationRefusesASecondCargoAndAnUndamageableHit()
         {
-            using (var log = Play("turn 90", "wait 20", "hold", "wait 35", "unhold", "wait 2"))
+            using (var log = Run.LetsPlay("turn 90", "wait 20", "hold", "wait 35", "unhold", "wait 2"))
             {
                 Station.Activate();
                 EngineLoop.Input("hold");
-                Frames(60);
+                Run.Frames(60);
                 Assert.Single(log.Lines, l => l.StartsWith("Porter takes"));
                 Assert.True(Station.IsActive);
             }
 
-            using (var log = Play("wait 20", "pickup", Hold, "turn 90", "charge", "wait 60"))
+            using (var log = Run.LetsPlay("wait 20", "pickup", Hold, "turn 90", "charge", "wait 60"))
             {
                 GameObject.Find("Station").GetComponent<SceneGameEntity>().DelDamageableTag();
-                Frames(40);
+                Run.Frames(40);
                 EngineLoop.Input("throw");
-                Frames(40);
+                Run.Frames(40);
                 Assert.Contains("Crate hits Station", log.Lines);
                 Assert.True(Station.IsActive);
             }
@@ -163,7 +151,7 @@ namespace Game.Tests
         [Fact]
         public void CalculatedThrowForceLandsOnItsTargetAndRefusesTheUnreachable()
         {
-            Play("wait 20", "pickup", Hold).Dispose();
+            Run.LetsPlay("wait 20", "pickup", Hold).Dispose();
             var carrier = Carrier;
             Assert.False(carrier.TryCalculateThrowForce(new Vector3(20f, 5f, 1.5f), out _));
             Assert.True(carrier.TryCalculateThrowForce(new Vector3(20f, 0.2f, 3f), out var force));
@@ -171,7 +159,7 @@ namespace Game.Tests
             var landed = Vector3.zero;
             Crate.GetComponent<Solbetor.Core.YuCoCollisionDispatcher>().OnEnter += _ => landed = landed == Vector3.zero ? Crate.position : landed;
             carrier.ThrowForward(force);
-            Frames(60);
+            Run.Frames(60);
             Assert.InRange(landed.z, 2.85f, 3.1f);
         }
     }

@@ -53,11 +53,6 @@ namespace Game.Tests
             }
         }
 
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
-
         /// <summary>Runs frames until the condition holds, for at most the given real seconds.</summary>
         private void Until(Func<bool> condition, double seconds = 15)
         {
@@ -122,7 +117,7 @@ namespace Game.Tests
                 menu = go.AddComponent<DebugMainMenu>().Set("_levels", new[] { level })
                     .Set("localPlayerPrefab", prefabs ? local : null).Set("networkPlayerPrefab", prefabs ? network : null);
                 go.SetActive(true);
-                Frames(1);
+                Run.Frames(1);
                 Assert.True(Shown(expected) && Shown("[Single Player] (disabled)"), expected);
             }
         }
@@ -132,7 +127,7 @@ namespace Game.Tests
         {
             Run.Host("Noname_MainMenu_Debug", 1);
             Input("click Single Player", "click Noname_Level_Debug");
-            Frames(150);
+            Run.Frames(150);
             var player = UnityEngine.Object.FindFirstObjectByType<DebugPlayerContext>();
             Assert.Equal("Noname_Level_Debug", SceneManager.GetActiveScene().name);
             Assert.Equal(new Vector3(-3f, 0f, 0f), player.transform.position);
@@ -142,20 +137,20 @@ namespace Game.Tests
             Assert.True(Cursor.lockState == CursorLockMode.Locked && !Cursor.visible);
 
             Input("key w down");
-            Frames(59);
+            Run.Frames(59);
             Input("key w up");
             Assert.InRange(player.transform.position.z, 4.8f, 5.2f);
 
             // Pause frees the cursor and stops movement; a click in the game view captures again.
             Input("key escape down", "key escape up", "key w down");
-            Frames(30);
+            Run.Frames(30);
             Input("key w up");
             Assert.True(Cursor.visible && player.transform.position.z < 5.2f);
             Input("press 900 500", "release");
             Assert.True(Cursor.lockState == CursorLockMode.Locked && !Cursor.visible);
 
             Input("click Main Menu");
-            Frames(3);
+            Run.Frames(3);
             Assert.Equal("Noname_MainMenu_Debug", SceneManager.GetActiveScene().name);
             Assert.True(player == null && Cursor.visible);
             Assert.Equal("[UI] [Exit]", _log.Lines.Last());
@@ -198,7 +193,7 @@ namespace Game.Tests
             Until(() => own.transform.position.z > 2f);
             Input("key w up");
             var at = own.transform.position.z;
-            Frames(60);
+            Run.Frames(60);
             Assert.InRange(own.transform.position.z - at, 0f, 1.3f);
             Assert.Equal(3f, own.transform.position.x, 3);
         }
@@ -208,7 +203,7 @@ namespace Game.Tests
         {
             JoinPeerHost("wait 480", "click Stop Host", "wait 600");
             Until(() => Shown("Host disconnected."), 20);
-            Frames(5);
+            Run.Frames(5);
             Assert.Equal("Noname_MainMenu_Debug", SceneManager.GetActiveScene().name);
             Assert.True(NetworkManager.Singleton == null && Players().Length == 0 && Shown("Multiplayer"));
         }

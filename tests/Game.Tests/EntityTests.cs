@@ -48,11 +48,6 @@ namespace Game.Tests
             return entity;
         }
 
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
-
         private static PlayerIntent Press(bool down = true, bool hold = false) =>
             new PlayerIntent { Input = new YuInPlayerInput.InputSnapshot { InteractDown = down, InteractHold = hold } };
 
@@ -217,20 +212,20 @@ namespace Game.Tests
             views.Clear();
             var first = Selector("First", new Vector3(500f, 0f, 0f));
             var second = Selector("Second", new Vector3(500.2f, 0f, 0f));
-            Frames(2);
+            Run.Frames(2);
 
             Assert.Same(centred, first.GetSelect().Selected);
             Assert.Same(centred, second.GetSelect().Selected);
             Assert.Equal(new[] { "Centred on" }, views);
 
             first.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-            Frames(15);
+            Run.Frames(15);
             Assert.Null(first.GetSelect().Selected);
             Assert.True(centredSelectable.Selected);
             Assert.Equal(new[] { "Centred on" }, views);
 
             UnityEngine.Object.DestroyImmediate(second.gameObject);
-            Frames(1);
+            Run.Frames(1);
             Assert.False(centred.GetSelectableSelected().Value);
             Assert.Equal(new[] { "Centred on", "Centred off" }, views);
         }
@@ -251,17 +246,17 @@ namespace Game.Tests
             for (var i = 0; i < 8; i++)
             {
                 if (valve.Interact(null)) completed++;
-                Frames(1);
+                Run.Frames(1);
             }
             Assert.Equal(1, completed);
             Assert.Equal(new[] { "begin", "end", "done" }, events);
 
-            Frames(30);
+            Run.Frames(30);
             events.Clear();
             valve.Interact(null);
-            Frames(1);
+            Run.Frames(1);
             Assert.True(valve.HoldProgress > 0f);
-            Frames(2);
+            Run.Frames(2);
             Assert.Equal(0f, valve.HoldProgress);
             Assert.Equal(new[] { "begin", "end" }, events);
 
@@ -319,9 +314,9 @@ namespace Game.Tests
             sw.Interact(null);
             Assert.True(lightB.activeSelf);
             Assert.False(lightA.activeSelf);
-            Frames(3);
+            Run.Frames(3);
             Assert.False(lightA.activeSelf);
-            Frames(6);
+            Run.Frames(6);
             Assert.True(lightA.activeSelf);
             Assert.True(lightB.activeSelf);
 
@@ -332,7 +327,7 @@ namespace Game.Tests
                 .Set("_minDelay", 0.1f).Set("_maxDelay", 0.1f);
             Wake(dice).GetInteractable().Interact(null);
             Assert.False(lightA.activeSelf);
-            Frames(9);
+            Run.Frames(9);
             Assert.True(lightA.activeSelf);
         }
 
@@ -368,7 +363,7 @@ namespace Game.Tests
             Assert.True(proxy.Interact(collector));
             Assert.False(healing.IsIdle);
             Assert.False(proxy.Interact(collector));
-            Frames(31);
+            Run.Frames(31);
             Assert.True(healing.IsIdle);
             Assert.True(proxy.Interact(collector));
             Assert.Equal(2, heard);
@@ -389,9 +384,9 @@ namespace Game.Tests
 
             entity.GetVisualHolders().GetPoint(VisualHolderPoint.Head).ShowHolder();
             Assert.True(visual.activeSelf);
-            Frames(14);
+            Run.Frames(14);
             Assert.True(holder.IsShownHolder);
-            Frames(2);
+            Run.Frames(2);
             Assert.False(holder.IsShownHolder);
             Assert.False(visual.activeSelf);
         }

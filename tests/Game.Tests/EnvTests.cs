@@ -18,11 +18,6 @@ namespace Game.Tests
             return Object.FindFirstObjectByType<EnvTimeController>();
         }
 
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
-
         private static Light LightNamed(string name) =>
             Object.FindObjectsByType<Light>(FindObjectsInactive.Include, FindObjectsSortMode.None).First(l => l.name == name);
 
@@ -36,28 +31,28 @@ namespace Game.Tests
             clock.TimeChanged += _ => changes++;
             ((UnityEvent<float>)clock.Get("onHour")).AddListener(hourAngles.Add);
 
-            Frames(25);
+            Run.Frames(25);
             Assert.Equal(360d, clock.MinutesOfDay, 2);
             Assert.Equal((6, 0), (clock.Hour, clock.Minute));
             Assert.Equal(25, changes);
             Assert.Equal(-180f, hourAngles.Last(), 2);
 
             clock.Pause();
-            Frames(3);
+            Run.Frames(3);
             Assert.Equal(25, changes);
             Assert.Equal(25, hourAngles.Count);
             clock.Resume();
-            Frames(1);
+            Run.Frames(1);
             Assert.Equal(360.4d, clock.MinutesOfDay, 2);
 
             clock.SetTime(25, 70);
             Assert.Equal((23, 59), (clock.Hour, clock.Minute));
-            Frames(3);
+            Run.Frames(3);
             Assert.Equal(0.2d, clock.MinutesOfDay, 2);
 
             clock.Set("_direction", EnvTimeDirection.Backward);
             clock.SetTime(0, 0);
-            Frames(1);
+            Run.Frames(1);
             Assert.Equal(1439.6d, clock.MinutesOfDay, 2);
             Assert.Equal(23, clock.Hour);
         }
@@ -102,7 +97,7 @@ namespace Game.Tests
         {
             using var log = new LogCapture();
             var clock = Boot();
-            Frames(1);
+            Run.Frames(1);
             var lighting = Object.FindFirstObjectByType<EnvCelestialLighting>();
             Light sun = LightNamed("Sun Light"), moon = LightNamed("Moon Light");
             Assert.Same(moon, lighting.ActiveLight);
@@ -137,7 +132,7 @@ namespace Game.Tests
             var clock = Boot();
             var lamps = Object.FindObjectsByType<Light>(FindObjectsInactive.Include, FindObjectsSortMode.None)
                 .Where(l => l.type == LightType.Point).ToList();
-            Frames(1);
+            Run.Frames(1);
             Assert.Equal(3, lamps.Count);
             Assert.All(lamps, l => Assert.True(l.gameObject.activeSelf));
 
@@ -151,7 +146,7 @@ namespace Game.Tests
         {
             using var log = new LogCapture();
             Boot();
-            Frames(1);
+            Run.Frames(1);
             var atmosphere = Object.FindFirstObjectByType<EnvAtmosphere>();
             Assert.Same(atmosphere.RuntimeSkyboxMaterial, RenderSettings.skybox);
             Assert.Equal("ProceduralSky (Runtime)", RenderSettings.skybox.name);
@@ -178,7 +173,7 @@ namespace Game.Tests
         public void TimeOfDayProfilesBlendWithTheClock()
         {
             var clock = Boot();
-            Frames(1);
+            Run.Frames(1);
             var sky = Object.FindFirstObjectByType<EnvAtmosphere>().RuntimeSkyboxMaterial;
 
             // Day toward sunset from 16:00 over an hour; a quarter in, the ease-in-out curve gives 0.15625.
@@ -203,7 +198,7 @@ namespace Game.Tests
         public void SkyboxFeedsItsRuntimeMaterialAndRestoresTheSky()
         {
             var clock = Boot();
-            Frames(30);
+            Run.Frames(30);
             var skybox = Object.FindFirstObjectByType<EnvSkybox>();
             var sky = skybox.RuntimeMaterial;
             Assert.Same(RenderSettings.skybox, sky);
@@ -211,7 +206,7 @@ namespace Game.Tests
             // Paused at noon: the directions follow the clock, the clouds stop.
             clock.Pause();
             clock.SetTime(12, 0);
-            Frames(1);
+            Run.Frames(1);
             Assert.Equal(0.5f, sky.GetFloat("_CloudTime"), 3);
             Assert.True(new Vector4(0f, 1f, 0f, 0f) == sky.GetVector("_SunDirection"));
             Assert.True(new Vector4(0f, -1f, 0f, 0f) == sky.GetVector("_MoonDirection"));
@@ -229,7 +224,7 @@ namespace Game.Tests
             own.Set("skyboxMaterial", source);
             own.Set("timeController", clock);
             go.SetActive(true);
-            Frames(1);
+            Run.Frames(1);
             Assert.Equal("Sky (QuareNo Runtime)", RenderSettings.skybox.name);
             own.enabled = false;
             Assert.Same(source, RenderSettings.skybox);

@@ -15,11 +15,6 @@ namespace Game.Tests
 {
     public class GameContextTests
     {
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
-
         private static bool ControllerShown() =>
             ((GameObject)YuCoSingletonBase<YuInInputGlobal>.Instance.Get("_controller")).activeSelf;
 
@@ -35,11 +30,11 @@ namespace Game.Tests
                 var flow = YuCoSingletonBase<YuGfGameFlow>.Instance;
                 Assert.Equal((YuGfGameFlowState.None, 0), (flow.GameFlow, initialized));
 
-                Frames(1);
+                Run.Frames(1);
                 Assert.Equal((YuGfGameFlowState.Boot, 1), (flow.GameFlow, initialized));
-                Frames(110);
+                Run.Frames(110);
                 Assert.Equal(YuGfGameFlowState.Boot, flow.GameFlow);
-                Frames(12);
+                Run.Frames(12);
                 Assert.Equal((YuGfGameFlowState.BootCompleted, YuGfGamePlayState.Playing, 1), (flow.GameFlow, flow.GamePlay, initialized));
             }
             finally
@@ -56,7 +51,7 @@ namespace Game.Tests
             Assert.False(Cursor.visible);
             Assert.False(ControllerShown());
 
-            Frames(125);
+            Run.Frames(125);
             Assert.Equal((false, CursorLockMode.Locked, true), (Cursor.visible, Cursor.lockState, ControllerShown()));
             EngineLoop.Input("pause");
             Assert.Equal((true, CursorLockMode.None, false), (Cursor.visible, Cursor.lockState, ControllerShown()));

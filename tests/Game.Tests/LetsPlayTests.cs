@@ -14,18 +14,6 @@ namespace Game.Tests
     /// <summary>The floor-is-lava session, the LetsPlay music and the LetsPlay input of Noname_LetsPlay.</summary>
     public class LetsPlayTests
     {
-        private static LogCapture Play(params string[] lines)
-        {
-            var log = new LogCapture();
-            Run.Host("Noname_LetsPlay", lines.Sum(l => l.StartsWith("wait ") ? int.Parse(l.Substring(5)) : 1), lines);
-            return log;
-        }
-
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
-
         private static IGameEntity Player => Object.FindFirstObjectByType<ScenePlayerContext>().GetGameEntity();
         private static string Material(string name) => GameObject.Find(name).GetComponent<MeshRenderer>().sharedMaterial.name;
         private static string[] Session(LogCapture log) => log.Lines.Where(l => l.StartsWith("[PlaySession]")).Select(l => l.Substring(14)).ToArray();
@@ -33,13 +21,13 @@ namespace Game.Tests
         private static void MovePlayer(float x, float z, int frames)
         {
             Player.GetHumanMotor().Motor.SetTransformPositionAndRotation(new Vector3(x, 0f, z), Quaternion.identity);
-            Frames(frames);
+            Run.Frames(frames);
         }
 
         [Fact]
         public void FloorIsLavaTurnsTheStripToLavaRespawnsThePlayerAndCompletesWhenAllGemsAreCollected()
         {
-            using var log = Play("wait 20", "session start", "wait 70");
+            using var log = Run.LetsPlay("wait 20", "session start", "wait 70");
             Assert.Equal("Lava", Material("LavaStrip"));
             Assert.Equal("Ground", Material("Island"));
             var text = YuCoApplication.Current.Get<IYuCoLocalization>();
@@ -61,16 +49,16 @@ namespace Game.Tests
         [Fact]
         public void CancelAndDisposeEndTheSessionWithTheCancelResult()
         {
-            using var log = Play("wait 20", "session start", "wait 5", "session cancel", "wait 2");
+            using var log = Run.LetsPlay("wait 20", "session start", "wait 5", "session cancel", "wait 2");
             Assert.Equal(new[] { "State Canceled", "Cancel: collected 0/2, lava hits 0, time 00:00", "Score 0/0", "Title '' task ''" }, Session(log)[^4..]);
             Assert.StartsWith("Ground", Material("LavaStrip"));
 
             // A new session starts when the player joins again; destroying the session cancels it.
             EngineLoop.Input("session start");
-            Frames(2);
+            Run.Frames(2);
             MovePlayer(-3f, -6f, 20);
             Object.Destroy(GameObject.Find("PlaySession"));
-            Frames(1);
+            Run.Frames(1);
             Assert.Equal(new[] { "Cancel: collected 1/2, lava hits 0, time 00:00", "Score 0/0", "Title '' task ''", "State Canceled" }, Session(log)[^4..]);
             Assert.True(GameObject.Find("Gem1").activeSelf);
             Assert.StartsWith("Ground", Material("LavaStrip"));
@@ -81,18 +69,18 @@ namespace Game.Tests
         {
             // A respawn places the player on the floor at once: a frame without a physics step
             // after it must not see the lava again.
-            using var log = Play("wait 20", "session start", "wait 2");
+            using var log = Run.LetsPlay("wait 20", "session start", "wait 2");
             for (var i = 0; i < 6; i++)
                 MovePlayer(-7f, -5f, 3);
             EngineLoop.Input("session cancel");
-            Frames(1);
+            Run.Frames(1);
             Assert.Equal("Cancel: collected 0/2, lava hits 6, time 00:00", Session(log)[^3]);
         }
 
         [Fact]
         public void GamePlayMusicStartsTwoSecondsAfterPlayBeginsAndStopsInTheMenu()
         {
-            using var log = Play("wait 280");
+            using var log = Run.LetsPlay("wait 280");
             var music = GameObject.Find("LetsPlayMusic").GetComponent<AudioSource>();
             Assert.Contains("[LetsPlayAudioPlayer] : Playing", log.Lines);
             Assert.Equal("music_gameplay", music.clip.name);
@@ -100,7 +88,7 @@ namespace Game.Tests
 
             // Pausing leaves the music on; the menu stops it.
             EngineLoop.Input("pause");
-            Frames(1);
+            Run.Frames(1);
             Assert.True(music.isPlaying);
             YuCoSingletonBase<YuGfGameFlow>.Instance.GamePlay = YuGfGamePlayState.Menu;
             Assert.False(music.isPlaying);
@@ -109,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void LetsPlayInputTakesControlDrivesTheMotorAndIntentAndDropsItsItemOnRelease()
         {
-            Play("wait 20", "key D down", "wait 30", "key D up");
+            Run.LetsPlay("wait 20", "key D down", "wait 30", "key D up");
             var player = Player;
             Assert.True(player.GetControl().IsControlledBy(ControlSource.Player));
             Assert.True(player.GetTransform().position.x > 1.5f);
@@ -119,14 +107,14 @@ namespace Game.Tests
             var crate = GameObject.Find("Crate");
             carrier.Pickup(crate.GetComponent<SceneGameEntity>().GetCarryable());
             EngineLoop.Input("mouse right down");
-            Frames(40);
+            Run.Frames(40);
             Assert.True(carrier.IsThrowCharging);
             EngineLoop.Input("mouse right up");
 
             // Releasing the input drops what it picked up and gives control back to the AI.
             Object.FindFirstObjectByType<ScenePlayerContext>().gameObject.SetActive(false);
             Assert.Null(carrier.CarriedItem);
-            Frames(1);
+            Run.Frames(1);
             Assert.Null(crate.transform.parent);
             Assert.True(player.GetControl().IsControlledBy(ControlSource.AI));
         }

@@ -9,11 +9,6 @@ namespace Game.Tests
 {
     public class MotorTests
     {
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
-
         private static void Input(params string[] lines)
         {
             foreach (var line in lines) Assert.True(EngineLoop.Input(line));
@@ -37,22 +32,22 @@ namespace Game.Tests
             // The press came in the air: it is dropped, the human keeps falling.
             Assert.True(human.transform.position.y < 1.5f && motor.BaseVelocity.y < 0f);
 
-            Frames(60);
+            Run.Frames(60);
             Assert.Equal(0f, human.transform.position.y, 2);
             Assert.True(motor.GroundingStatus.IsStableOnGround);
             Assert.Equal("MotorFloor", motor.GroundingStatus.GroundCollider.name);
             Assert.Single(log.Lines, "Human landed");
 
             Input("walk 1 0");
-            Frames(30);
+            Run.Frames(30);
             Assert.True(human.transform.position.x > -19f);
             Assert.Equal(0f, human.transform.position.y, 2);
             Assert.True(human.transform.forward.x > 0.9f);
 
             Input("walk 0 0", "jump");
-            Frames(10);
+            Run.Frames(10);
             Assert.True(human.transform.position.y > 0.5f);
-            Frames(60);
+            Run.Frames(60);
             Assert.Equal(0f, human.transform.position.y, 2);
             Assert.Equal(2, log.Lines.Count(l => l == "Human landed"));
         }
@@ -64,12 +59,12 @@ namespace Game.Tests
             var start = human.transform.position;
 
             Input("stun", "walk 1 0", "jump");
-            Frames(30);
+            Run.Frames(30);
             Assert.Equal(start, human.transform.position);
 
             // The kept intent moves the human once it recovers.
             Input("stun");
-            Frames(30);
+            Run.Frames(30);
             Assert.True(human.transform.position.x > start.x + 1f);
         }
 
@@ -85,14 +80,14 @@ namespace Game.Tests
             Assert.False(running.isPlaying);
 
             Input("walk 0 1");
-            Frames(10);
+            Run.Frames(10);
             Assert.True(running.isPlaying);
 
             // A jump leaves the ground: the running dust stops, and the next landing bursts again.
             Input("jump");
-            Frames(5);
+            Run.Frames(5);
             Assert.False(running.isPlaying);
-            Frames(60);
+            Run.Frames(60);
             Assert.Equal(2, log.Lines.Count(l => l == "Particles: LandPoof play"));
         }
 
@@ -105,13 +100,13 @@ namespace Game.Tests
             wall.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 10f);
 
             Input("walk 1 0");
-            Frames(60);
+            Run.Frames(60);
             Assert.InRange(human.transform.position.x, -18.1f, -17.99f);
             Assert.True(motor.GroundingStatus.IsStableOnGround);
 
             // Past the floor's edge at x 25 there is no stable ground within snapping reach.
             Object.DestroyImmediate(wall);
-            Frames(90);
+            Run.Frames(90);
             Assert.False(motor.GroundingStatus.IsStableOnGround);
             Assert.True(human.transform.position.y < -1f);
         }
@@ -137,11 +132,11 @@ namespace Game.Tests
 
             // The mount's two-argument form: teleported above the platform, it lands and attaches.
             motor.SetTransformPositionAndRotation(new Vector3(-30f, 0.5f, 0f), Quaternion.identity);
-            Frames(30);
+            Run.Frames(30);
             Assert.Same(body, attached);
             Assert.True(motor.AttachedRigidbody.TryGetComponent<IYuKiAttachableRigidbody>(out _));
             platform.transform.position += new Vector3(1f, 0f, 0f);
-            Frames(3);
+            Run.Frames(3);
             Assert.Equal(-29f, human.transform.position.x, 3);
 
             // A gravity manager without gravity holds the ungrounded human where it is; another
@@ -151,14 +146,14 @@ namespace Game.Tests
             new GameObject("Other").AddComponent<YuKiGravityManager>().UnControlGravity(humanMotor);
             motor.BaseVelocity = Vector3.up;
             motor.ForceUnGround();
-            Frames(30);
+            Run.Frames(30);
             Assert.Same(body, detached);
             var floating = human.transform.position.y;
-            Frames(30);
+            Run.Frames(30);
             Assert.True(floating > 0.1f && human.transform.position.y > floating);
 
             manager.UnControlGravity(humanMotor);
-            Frames(90);
+            Run.Frames(90);
             Assert.Equal(0f, human.transform.position.y, 2);
         }
     }

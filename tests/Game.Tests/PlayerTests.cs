@@ -16,17 +16,6 @@ namespace Game.Tests
         private const string Ready = "wait 20";
         private const string Transition = "wait 40"; // past the cart's 0.5 s mount or dismount
 
-        private static LogCapture Play(params string[] lines)
-        {
-            var log = new LogCapture();
-            Run.Host("Noname_LetsPlay", lines.Sum(l => l.StartsWith("wait ") ? int.Parse(l.Substring(5)) : 1), lines);
-            return log;
-        }
-
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) EngineLoop.Frame();
-        }
 
         private static ScenePlayerContext Context => Object.FindFirstObjectByType<ScenePlayerContext>();
         private static Transform Player => Context.GetGameEntity().GetTransform();
@@ -39,12 +28,12 @@ namespace Game.Tests
         [Fact]
         public void KeysMoveThePlayerThroughItsIntentAndTheMouseTurnsTheCamera()
         {
-            Play(Ready, "key D down", "wait 30", "key D up", "wait 30");
+            Run.LetsPlay(Ready, "key D down", "wait 30", "key D up", "wait 30");
             Assert.True(Player.position.x > 1.5f);
             Assert.Equal(-4f, Player.position.z, 2);
 
             EngineLoop.Input("mouse 100 0");
-            Frames(30);
+            Run.Frames(30);
             Assert.Equal(20f, Camera.eulerAngles.y, 1);
             // The player faces where the camera looks (the follower view).
             Assert.Equal(20f, Player.eulerAngles.y, 0);
@@ -53,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void ThePlayerAndItsCameraSpawnAtSpawnPointZeroAndTheCameraTurnsWithThePlatform()
         {
-            Play(Ready);
+            Run.LetsPlay(Ready);
             Near(new Vector3(0f, 0f, -4f), Player.position);
             Assert.Equal("Player", Player.tag);
             var manager = Context.GetCameraManager();
@@ -65,22 +54,22 @@ namespace Game.Tests
             // Standing on the cart (a kinematic body) binds the camera's rotation to it.
             var cart = GameObject.Find("Cart").GetComponent<Rigidbody>();
             Context.GetGameEntity().GetHumanMotor().Motor.SetTransformPositionAndRotation(new Vector3(0f, 0.8f, -2f), Quaternion.identity);
-            Frames(5);
+            Run.Frames(5);
             cart.rotation = Quaternion.Euler(0f, 90f, 0f);
-            Frames(5);
+            Run.Frames(5);
             Assert.Equal(90f, Camera.eulerAngles.y, 1);
         }
 
         [Fact]
         public void InteractMountsTheSelectedCartAndDismountsFromIt()
         {
-            using var log = Play(Ready, "key E down", Transition, "key E up");
+            using var log = Run.LetsPlay(Ready, "key E down", Transition, "key E up");
             Assert.Equal(YuCaCameraView.MountedFollower, View);
             Assert.Same(Context.GetGameEntity(), Cart.Occupant);
             Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
 
             EngineLoop.Input("key E down");
-            Frames(40);
+            Run.Frames(40);
             EngineLoop.Input("key E up");
             Assert.Equal(YuCaCameraView.Follower, View);
             Assert.Null(Cart.Occupant);
@@ -91,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void InputIsBlockedWhileMountedAndInTheUiMap()
         {
-            Play(Ready, "key E down", Transition, "key E up", "key W down", "wait 30", "key W up");
+            Run.LetsPlay(Ready, "key E down", Transition, "key E up", "key W down", "wait 30", "key W up");
             Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
 
             // Disabling the context ends the ride: the cart is free and the camera follows again.
@@ -100,12 +89,12 @@ namespace Game.Tests
             Assert.Null(Cart.Occupant);
             Assert.Equal(YuCaCameraView.Follower, context.GetCameraManager().CameraView);
 
-            Play(Ready);
+            Run.LetsPlay(Ready);
             YuInInput.PlayerDefault.SwitchMapToUI();
             try
             {
                 EngineLoop.Input("key W down");
-                Frames(30);
+                Run.Frames(30);
                 Assert.Equal(-4f, Player.position.z, 2);
             }
             finally

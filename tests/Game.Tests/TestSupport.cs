@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -24,5 +25,18 @@ namespace Game.Tests
         /// <summary>Starts the host on a scene and runs the given input lines.</summary>
         public static void Host(string scene, int frames, params string[] input) =>
             global::Host.Program.Run(scene, frames, new StringReader(string.Join("\n", input)));
+
+        /// <summary>Runs Noname_LetsPlay through the input lines (a frame a line, N for "wait N") and returns its log.</summary>
+        public static LogCapture LetsPlay(params string[] lines)
+        {
+            var log = new LogCapture();
+            Host("Noname_LetsPlay", lines.Sum(l => l.StartsWith("wait ") ? int.Parse(l.Substring(5)) : 1), lines);
+            return log;
+        }
+
+        public static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++) EngineLoop.Frame();
+        }
     }
 }
