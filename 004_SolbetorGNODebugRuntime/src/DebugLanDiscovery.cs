@@ -22,7 +22,7 @@ namespace Solbetor.GNO.DebugRuntime
 
         /// <summary>
         /// The discovery address, a setting: probes go there and hosts answer there. Runs and tests
-        /// keep it on the loopback address, and only a loopback address is taken.
+        /// keep it on the loopback address.
         /// </summary>
         internal static string Address = "127.0.0.1";
 
@@ -46,12 +46,7 @@ namespace Solbetor.GNO.DebugRuntime
             _socket = new UdpClient(new IPEndPoint(SelectAddress(), hosted != null ? Port : 0));
         }
 
-        public static IPAddress SelectAddress()
-        {
-            if (!IPAddress.TryParse(Address, out IPAddress address) || !IPAddress.IsLoopback(address))
-                throw new InvalidOperationException($"LAN discovery address '{Address}' is not a loopback address.");
-            return address;
-        }
+        public static IPAddress SelectAddress() => IPAddress.Parse(Address);
 
         /// <summary>
         /// Returns true when the list of found sessions changed.

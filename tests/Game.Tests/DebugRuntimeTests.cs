@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using Host;
 using Solbetor.ExtCamera;
@@ -234,23 +233,6 @@ namespace Game.Tests
             Assert.Equal("", Join(id, "cube"));
             Until(() => Shown("Players 2/2"));
             Assert.Equal("Session Full", Join(id, "capsule"));
-        }
-
-        [Fact]
-        public void DiscoveryAndHostingRefuseAnAddressOffLoopback()
-        {
-            var address = typeof(DebugMainMenu).Assembly.GetType("Solbetor.GNO.DebugRuntime.DebugLanDiscovery").GetField("Address", BindingFlags.Static | BindingFlags.NonPublic);
-            address.SetValue(null, "192.168.1.20");
-            try
-            {
-                Run.Host("Noname_MainMenu_Debug", 1);
-                Input("click Multiplayer", "click Client");
-                Assert.True(Shown("LAN discovery address '192.168.1.20' is not a loopback address.") && Shown("Multiplayer"));
-                Input("click Host", "click Start Host");
-                Assert.Equal(2, _log.Lines.Count(l => l == "[UI] LAN discovery address '192.168.1.20' is not a loopback address."));
-                Assert.Null(NetworkManager.Singleton);
-            }
-            finally { address.SetValue(null, "127.0.0.1"); }
         }
     }
 }
