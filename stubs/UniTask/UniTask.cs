@@ -110,25 +110,6 @@ namespace Cysharp.Threading.Tasks
             return new UniTask(promise);
         }
 
-        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default) =>
-            Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale, delayTiming, cancellationToken);
-
-        public static UniTask Yield(PlayerLoopTiming timing = PlayerLoopTiming.Update) => Delay(TimeSpan.Zero, false, timing);
-        public static UniTask NextFrame() => Yield();
-
-        public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
-        {
-            var promise = new UniTaskPromise();
-            PlayerLoopHelper.Add(timing, () =>
-            {
-                if (cancellationToken.IsCancellationRequested) { promise.SetException(new OperationCanceledException(cancellationToken)); return false; }
-                if (!predicate()) return true;
-                promise.SetResult();
-                return false;
-            });
-            return new UniTask(promise);
-        }
-
         /// <summary>Runs the action once, at the given phase of the next frame loop pass.</summary>
         public static void Post(Action action, PlayerLoopTiming timing = PlayerLoopTiming.Update) =>
             PlayerLoopHelper.Add(timing, () => { action(); return false; });

@@ -35,7 +35,6 @@ namespace UnityEngine.InputSystem
 
         public bool IsPressed() => enabled && _button != null && _button.isPressed;
         public bool WasPressedThisFrame() => enabled && _button != null && _button.wasPressedThisFrame;
-        public bool WasReleasedThisFrame() => enabled && _button != null && _button.wasReleasedThisFrame;
 
         public T ReadValue<T>() where T : struct
         {

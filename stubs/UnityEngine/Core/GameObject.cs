@@ -31,13 +31,11 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-        public GameObject gameObject => this;
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => m_ActiveInHierarchy;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public Scene scene => transform.root.gameObject.m_Scene;
-        public bool isStatic { get; set; }
 
         internal IReadOnlyList<Component> Components => m_Components;
 

@@ -23,17 +23,11 @@ namespace UnityEngine
         public static Action<string> Sink = Console.WriteLine;
 
         public static void Log(object message) => Sink(message?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Sink("Warning: " + message);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Sink("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Sink("Exception: " + exception);
         public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public enum SystemLanguage
@@ -54,9 +48,6 @@ namespace UnityEngine
         public static bool isFocused { get; set; } = true;
         public static bool runInBackground { get; set; }
         public static bool isMobilePlatform { get; set; }
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate { get; set; } = -1;
-        public static string persistentDataPath => System.IO.Path.GetTempPath();
         public static event Action quitting;
 
         public static void Quit()
@@ -122,7 +113,6 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

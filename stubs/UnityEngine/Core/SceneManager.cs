@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
         public string name => m_Data?.Name;
         public int handle => m_Data?.Handle ?? 0;
         public bool isLoaded => m_Data != null && m_Data.Loaded;
-        public bool IsValid() => m_Data != null;
         internal bool IsBuilding => m_Data != null && m_Data.Building;
         internal SceneData Data => m_Data;
 

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
 
@@ -24,11 +23,6 @@ namespace UnityEngine
         }
 
         public void Stop() => isPlaying = false;
-
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-        public void PlayOneShot(AudioClip clip, float volumeScale) => Log(clip, transform.position, volume * volumeScale);
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) => Log(clip, position, volume);
 
         private static void Log(AudioClip clip, Vector3 position, float volume) =>

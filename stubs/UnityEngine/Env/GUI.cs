@@ -35,8 +35,6 @@ namespace UnityEngine
 
         public static GUISkin skin { get; set; } = new GUISkin();
 
-        public static void Label(Rect position, string text) => Label(position, text, skin.label);
-
         /// <summary>Prints "[GUI] text" when the label at this rect shows new text or was not drawn the frame before.</summary>
         public static void Label(Rect position, string text, GUIStyle style)
         {

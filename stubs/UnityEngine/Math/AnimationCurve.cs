@@ -40,17 +40,6 @@ namespace UnityEngine
             if (keys != null) SetKeys(keys);
         }
 
-        /// <summary>Copy of the keys (setting replaces them, sorted by time).</summary>
-        public Keyframe[] keys
-        {
-            get => m_Keys.ToArray();
-            set => SetKeys(value);
-        }
-
-        public int length => m_Keys.Count;
-
-        public Keyframe this[int index] => m_Keys[index];
-
         private void SetKeys(Keyframe[] keys)
         {
             m_Keys.Clear();
@@ -58,8 +47,6 @@ namespace UnityEngine
             m_Keys.AddRange(keys);
             m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
         }
-
-        public void ClearKeys() => m_Keys.Clear();
 
         public float Evaluate(float time)
         {
@@ -96,73 +83,11 @@ namespace UnityEngine
             return h00 * k0.value + h10 * dt * m0 + h01 * k1.value + h11 * dt * m1;
         }
 
-        /// <summary>Adds a key; returns its index, or -1 if a key already exists at that time.</summary>
-        public int AddKey(Keyframe key)
-        {
-            int index = 0;
-            while (index < m_Keys.Count && m_Keys[index].time < key.time) index++;
-            if (index < m_Keys.Count && m_Keys[index].time == key.time) return -1;
-            m_Keys.Insert(index, key);
-            return index;
-        }
-
-        /// <summary>Adds a key with smooth tangents computed from its neighbours.</summary>
-        public int AddKey(float time, float value)
-        {
-            int index = AddKey(new Keyframe(time, value));
-            if (index < 0) return -1;
-            float tangent = 0f;
-            bool hasPrev = index > 0, hasNext = index < m_Keys.Count - 1;
-            if (hasPrev && hasNext)
-            {
-                Keyframe p = m_Keys[index - 1], nx = m_Keys[index + 1];
-                tangent = (nx.value - p.value) / (nx.time - p.time);
-            }
-            else if (hasPrev)
-            {
-                Keyframe p = m_Keys[index - 1];
-                tangent = (value - p.value) / (time - p.time);
-            }
-            else if (hasNext)
-            {
-                Keyframe nx = m_Keys[index + 1];
-                tangent = (nx.value - value) / (nx.time - time);
-            }
-            m_Keys[index] = new Keyframe(time, value, tangent, tangent);
-            return index;
-        }
-
-        /// <summary>Replaces key at index; if another key already has key.time, the old key's time is kept.</summary>
-        public int MoveKey(int index, Keyframe key)
-        {
-            Keyframe old = m_Keys[index];
-            m_Keys.RemoveAt(index);
-            int newIndex = AddKey(key);
-            if (newIndex < 0)
-            {
-                key.time = old.time;
-                newIndex = AddKey(key);
-            }
-            return newIndex;
-        }
-
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-            => Linear(timeStart, value, timeEnd, value);
 
         public bool Equals(AnimationCurve other)
         {

@@ -27,8 +27,6 @@ namespace UnityEngine
     public partial class Collision
     {
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody => collider ? collider.attachedRigidbody : null;
         public GameObject gameObject => collider ? collider.gameObject : null;
-        public Transform transform => collider ? collider.transform : null;
     }
 }

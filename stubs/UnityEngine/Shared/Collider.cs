@@ -10,8 +10,6 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
-        public static int GetMask(params string[] layerNames) => 0;
-        public bool Contains(int layer) => (value & (1 << layer)) != 0;
     }
 
     public abstract partial class Collider : Component

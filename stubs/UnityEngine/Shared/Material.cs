@@ -46,22 +46,18 @@ namespace UnityEngine
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 
         public bool HasProperty(string property) => m_Declared.Contains(property) || m_Properties.ContainsKey(property);
-        public bool HasProperty(int id) => HasProperty(Shader.NameOf(id));
 
         private T Get<T>(string property) => m_Properties.TryGetValue(property, out var v) && v is T t ? t : default;
 
         public void SetFloat(string property, float value) => m_Properties[property] = value;
         public void SetFloat(int id, float value) => SetFloat(Shader.NameOf(id), value);
         public float GetFloat(string property) => Get<float>(property);
-        public float GetFloat(int id) => GetFloat(Shader.NameOf(id));
         public void SetColor(string property, Color value) => m_Properties[property] = value;
         public void SetColor(int id, Color value) => SetColor(Shader.NameOf(id), value);
         public Color GetColor(string property) => Get<Color>(property);
-        public Color GetColor(int id) => GetColor(Shader.NameOf(id));
         public void SetVector(string property, Vector4 value) => m_Properties[property] = value;
         public void SetVector(int id, Vector4 value) => SetVector(Shader.NameOf(id), value);
         public Vector4 GetVector(string property) => Get<Vector4>(property);
-        public Vector4 GetVector(int id) => GetVector(Shader.NameOf(id));
     }
 
     public partial class Renderer : Component
