@@ -112,7 +112,6 @@ namespace Atomic.Elements
         void Add(Func<T> member);
         void Remove(Func<T> member);
         void Add(IExpression<T> member);
-        void Remove(IExpression<T> member);
     }
 
     /// <summary>True when every member is true; true when empty.</summary>
@@ -133,7 +132,6 @@ namespace Atomic.Elements
         public void Add(Func<bool> member) => _members.Add(member);
         public void Remove(Func<bool> member) => _members.Remove(member);
         public void Add(IExpression<bool> member) => _members.Add(member.Invoke);
-        public void Remove(IExpression<bool> member) => _members.Remove(member.Invoke);
     }
 
     public interface IFunction<T, R>

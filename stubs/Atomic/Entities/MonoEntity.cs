@@ -48,8 +48,6 @@ namespace Atomic.Entities
 
         public string Name => name;
         public int InstanceID => GetInstanceID();
-        public bool Installed => _installed;
-        public bool Initialized => _initialized;
         public bool Enabled => _enabled;
 
         public T GetValue<T>(int key) =>
