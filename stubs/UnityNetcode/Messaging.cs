@@ -8,8 +8,6 @@ using UnityEngine;
 
 namespace Unity.Netcode
 {
-    public enum NetworkDelivery { Reliable, ReliableSequenced, Unreliable }
-
     public class FastBufferWriter : IDisposable
     {
         private readonly MemoryStream m_Stream;
@@ -43,7 +41,7 @@ namespace Unity.Netcode
 
         public void RegisterNamedMessageHandler(string name, HandleNamedMessageDelegate callback) => m_Handlers[name] = callback;
 
-        public void SendNamedMessage(string name, ulong clientId, FastBufferWriter writer, NetworkDelivery delivery = NetworkDelivery.ReliableSequenced) =>
+        public void SendNamedMessage(string name, ulong clientId, FastBufferWriter writer) =>
             m_Manager.SendNamed(clientId, name, writer.ToArray());
 
         internal void Receive(ulong sender, string name, byte[] data)
@@ -52,8 +50,8 @@ namespace Unity.Netcode
         }
     }
 
-    public enum SceneEventType { Load, Unload, Synchronize, LoadComplete, UnloadComplete, LoadEventCompleted, UnloadEventCompleted, SynchronizeComplete }
-    public enum SceneEventProgressStatus { None, Started, SceneNotLoaded, SceneEventInProgress, InvalidSceneName, ServerOnlyAction }
+    public enum SceneEventType { Load, LoadComplete, LoadEventCompleted, SynchronizeComplete }
+    public enum SceneEventProgressStatus { Started, SceneEventInProgress, InvalidSceneName, ServerOnlyAction }
 
     public class SceneEvent
     {

@@ -17,17 +17,16 @@ namespace Unity.Netcode
     {
         public UnityTransport NetworkTransport;
         public bool ConnectionApproval;
-        public byte[] ConnectionData = Array.Empty<byte>();
-        public bool EnableSceneManagement = true;
-        public int LoadSceneTimeOut = 120;
-        public int ClientConnectionBufferTimeout = 10;
-        public bool ForceSamePrefabs = true;
-        public bool AutoSpawnPlayerPrefabClientSide = true;
+        public byte[] ConnectionData;
+        public bool EnableSceneManagement;
+        public int LoadSceneTimeOut;
+        public int ClientConnectionBufferTimeout;
+        public bool ForceSamePrefabs;
+        public bool AutoSpawnPlayerPrefabClientSide;
     }
 
     public class NetworkClient
     {
-        public ulong ClientId { get; internal set; }
         public NetworkObject PlayerObject { get; internal set; }
     }
 
@@ -216,7 +215,7 @@ namespace Unity.Netcode
                     m_Transport.DisconnectRemote(id);
                     return;
                 }
-                m_Clients[id] = new NetworkClient { ClientId = id };
+                m_Clients[id] = new NetworkClient();
                 Send(id, Msg.Approved, w => { w.Write(id); w.Write(UnitySceneManager.GetActiveScene().name); });
                 foreach (var o in m_Spawned.Values) Send(id, Msg.Spawn, w => WriteSpawn(w, o));
                 Send(id, Msg.SyncEnd, w => { });
@@ -232,7 +231,7 @@ namespace Unity.Netcode
                     if (!m_Spawned.TryGetValue(r.ReadUInt64(), out var target)) return;
                     var behaviour = target.Behaviours[r.ReadInt32()];
                     var method = behaviour.GetType().GetMethod(r.ReadString(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                    var args = method.GetParameters().Select(p => ReadArg(r, p.ParameterType)).ToArray();
+                    var args = method.GetParameters().Select(_ => (object)new Vector2(r.ReadSingle(), r.ReadSingle())).ToArray();
                     if (method.GetCustomAttribute<RpcAttribute>().InvokePermission == RpcInvokePermission.Owner && target.OwnerClientId != id) return;
                     method.Invoke(behaviour, args);
                     break;
@@ -245,7 +244,7 @@ namespace Unity.Netcode
             switch ((Msg)r.ReadByte())
             {
                 case Msg.Approved:
-                    LocalClientId = LocalClient.ClientId = r.ReadUInt64();
+                    LocalClientId = r.ReadUInt64();
                     var scene = r.ReadString();
                     if (UnitySceneManager.GetActiveScene().name != scene) m_Loading = UnitySceneManager.LoadSceneAsync(scene);
                     break;
@@ -339,14 +338,8 @@ namespace Unity.Netcode
             w.Write(behaviour.NetworkObject.NetworkObjectId);
             w.Write(Array.IndexOf(behaviour.NetworkObject.Behaviours, behaviour));
             w.Write(method);
-            foreach (var a in args)
-                if (a is Vector2 v) { w.Write(v.x); w.Write(v.y); }
-                else if (a is float f) w.Write(f);
-                else w.Write(a.ToString());
+            foreach (Vector2 v in args) { w.Write(v.x); w.Write(v.y); } // the project's RPCs take Vector2s only
         });
-
-        private static object ReadArg(BinaryReader r, Type type) =>
-            type == typeof(Vector2) ? new Vector2(r.ReadSingle(), r.ReadSingle()) : type == typeof(float) ? r.ReadSingle() : r.ReadString();
 
         internal void Send(ulong clientId, Msg kind, Action<BinaryWriter> body)
         {

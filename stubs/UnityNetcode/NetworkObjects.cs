@@ -8,17 +8,15 @@ using UnityEngine;
 
 namespace Unity.Netcode
 {
-    public enum NetworkVariableReadPermission { Everyone, Owner }
-    public enum NetworkVariableWritePermission { Server, Owner }
-    public enum SendTo { Server, Owner, Everyone }
-    public enum RpcInvokePermission { Server, Owner, Everyone }
+    public enum NetworkVariableWritePermission { Server }
+    public enum SendTo { Server }
+    public enum RpcInvokePermission { Everyone, Owner }
     public enum RpcDelivery { Reliable, Unreliable }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RpcAttribute : Attribute
     {
-        public RpcAttribute(SendTo target) => Target = target;
-        public SendTo Target { get; }
+        public RpcAttribute(SendTo target) { }
         public RpcInvokePermission InvokePermission { get; set; } = RpcInvokePermission.Everyone;
         public RpcDelivery Delivery { get; set; }
     }
@@ -32,8 +30,7 @@ namespace Unity.Netcode
     /// <summary>Its value travels with the spawn; only values built from their text (such as FixedString64Bytes) are carried.</summary>
     public class NetworkVariable<T> : NetworkVariableBase
     {
-        public NetworkVariable(T value = default, NetworkVariableReadPermission readPerm = NetworkVariableReadPermission.Everyone,
-            NetworkVariableWritePermission writePerm = NetworkVariableWritePermission.Server) => Value = value;
+        public NetworkVariable(NetworkVariableWritePermission writePerm) { }
 
         public T Value { get; set; }
 
@@ -50,12 +47,7 @@ namespace Unity.Netcode
         public ulong OwnerClientId { get; internal set; }
         public bool IsSpawned { get; internal set; }
 
-        public void SpawnAsPlayerObject(ulong clientId, bool destroyWithScene = false)
-        {
-            var manager = NetworkManager.Singleton;
-            if (manager == null || !manager.IsServer) throw new InvalidOperationException("Only the server can spawn network objects.");
-            manager.Spawn(this, clientId);
-        }
+        public void SpawnAsPlayerObject(ulong clientId, bool destroyWithScene) => NetworkManager.Singleton.Spawn(this, clientId);
 
         internal NetworkBehaviour[] Behaviours => GetComponents<NetworkBehaviour>();
 
@@ -89,8 +81,6 @@ namespace Unity.Netcode
         public NetworkManager NetworkManager => NetworkObject != null && NetworkObject.Manager != null ? NetworkObject.Manager : NetworkManager.Singleton;
         public bool IsSpawned => NetworkObject != null && NetworkObject.IsSpawned;
         public bool IsServer => NetworkManager != null && NetworkManager.IsServer;
-        public bool IsClient => NetworkManager != null && NetworkManager.IsClient;
-        public bool IsHost => NetworkManager != null && NetworkManager.IsHost;
         public bool IsOwner => IsSpawned && NetworkObject.OwnerClientId == NetworkManager.LocalClientId;
 
         public virtual void OnNetworkSpawn() { }
@@ -107,9 +97,7 @@ namespace Unity.Netcode
         /// </summary>
         protected bool RpcSent(string method, params object[] args)
         {
-            var rpc = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetCustomAttribute<RpcAttribute>();
-            if (rpc.Target == SendTo.Server && IsServer) return false;
-            if (!IsSpawned) throw new InvalidOperationException($"{method} needs a spawned object.");
+            if (IsServer) return false;
             NetworkManager.SendRpc(this, method, args);
             return true;
         }

@@ -94,7 +94,7 @@ namespace Unity.Netcode.Transports.UTP
                 m_Links[id].Socket.NoDelay = true;
                 events.Add((NetEvent.Connect, id, null));
             }
-            foreach (var (id, link) in new List<KeyValuePair<ulong, Link>>(m_Links).ConvertAll(p => (p.Key, p.Value)))
+            foreach (var (id, link) in new List<KeyValuePair<ulong, Link>>(m_Links))
             {
                 var closed = false;
                 try
