@@ -5,21 +5,21 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft, Top, Center, Left }
-    public enum FontStyles { Normal, Bold, Italic }
+    public enum TextAlignmentOptions { TopLeft, Center }
+    public enum FontStyles { Normal, Bold }
 
     public class TextMeshProUGUI : Graphic
     {
         public string text { get; set; } = string.Empty;
-        public float fontSize { get; set; } = 36;
-        public bool richText { get; set; } = true;
+        public float fontSize { get; set; }
+        public bool richText { get; set; }
         public TextAlignmentOptions alignment { get; set; }
         public FontStyles fontStyle { get; set; }
     }
 
     public class TMP_InputField : Selectable
     {
-        public enum ContentType { Standard, IntegerNumber, DecimalNumber }
+        public enum ContentType { Standard, IntegerNumber }
         public class OnChangeEvent : UnityEvent<string> { }
 
         private string m_Text = string.Empty;

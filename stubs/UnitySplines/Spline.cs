@@ -112,7 +112,7 @@ namespace UnityEngine.Splines
         [NonSerialized] private float[][] m_Lengths;
 
         public Spline() { m_Knots = new List<BezierKnot>(); }
-        public Spline(int knotCapacity, bool closed = false) { m_Knots = new List<BezierKnot>(knotCapacity); m_Closed = closed; }
+        public Spline(int knotCapacity, bool closed) { m_Knots = new List<BezierKnot>(knotCapacity); m_Closed = closed; }
         public Spline(Spline spline) { m_Knots = new List<BezierKnot>(spline.m_Knots); m_Closed = spline.m_Closed; }
 
         public int Count => m_Knots.Count;

@@ -5,7 +5,7 @@ using Unity.Mathematics;
 
 namespace UnityEngine.Splines
 {
-    public enum PathIndexUnit { Distance, Normalized, Knot }
+    public enum PathIndexUnit { Normalized = 1 }
 
     public interface IInterpolator<T>
     {
@@ -20,7 +20,7 @@ namespace UnityEngine.Splines
 
         public DataPoint(float index, TDataType value) { m_Index = index; m_Value = value; }
 
-        public float Index { get => m_Index; set => m_Index = value; }
+        public float Index => m_Index;
         public TDataType Value { get => m_Value; set => m_Value = value; }
     }
 
@@ -41,17 +41,16 @@ namespace UnityEngine.Splines
         }
 
         /// <summary>Adds a key, kept in index order.</summary>
-        public int Add(float t, T data)
+        public void Add(float t, T data)
         {
             int index = 0;
             while (index < m_DataPoints.Count && m_DataPoints[index].Index <= t) index++;
             m_DataPoints.Insert(index, new DataPoint<T>(t, data));
-            return index;
         }
 
         /// <summary>
-        /// The value at t (in the keys' unit): between the keys around it, or on a closed spline across
-        /// the seam from the last key to the first.
+        /// The value at normalized t (the one unit callers use): between the keys around it, or on a
+        /// closed spline across the seam from the last key to the first.
         /// </summary>
         public T Evaluate<TInterpolator>(Spline spline, float t, PathIndexUnit indexUnit, TInterpolator interpolator)
             where TInterpolator : IInterpolator<T>
@@ -61,9 +60,8 @@ namespace UnityEngine.Splines
             if (t < first.Index || t >= last.Index)
             {
                 if (!spline.Closed || Count == 1) return t < first.Index ? first.Value : last.Value;
-                float period = indexUnit == PathIndexUnit.Normalized ? 1f : indexUnit == PathIndexUnit.Distance ? spline.GetLength() : spline.Count;
-                float span = first.Index + period - last.Index;
-                float offset = t >= last.Index ? t - last.Index : t + period - last.Index;
+                float span = first.Index + 1f - last.Index;
+                float offset = t >= last.Index ? t - last.Index : t + 1f - last.Index;
                 return interpolator.Interpolate(last.Value, first.Value, span > 0f ? offset / span : 0f);
             }
             int next = 1;
