@@ -8,7 +8,6 @@ namespace Solbetor.Kinematic.Engine
     /// </summary>
     public struct YuKiGroundingStatus
     {
-        public bool FoundAnyGround;
         public bool IsStableOnGround;
         public Vector3 GroundNormal;
         public Collider GroundCollider;
@@ -183,7 +182,6 @@ namespace Solbetor.Kinematic.Engine
                 if (distance > reach || distance >= best)
                     continue;
                 var normal = distance > 1e-4f ? away / distance : Vector3.up;
-                status.FoundAnyGround = true;
                 if (Vector3.Dot(normal, transform.up) < minUp)
                     continue;
                 best = distance;
