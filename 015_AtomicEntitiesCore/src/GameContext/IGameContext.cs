@@ -11,7 +11,6 @@ namespace AtomicEntities.GameContext.Core
     }
 
     public interface IGameContextBehaviour : IEntityBehaviour { }
-    public interface IGameContextInit : IGameContextBehaviour, IEntityInit<IGameContext> { }
     public interface IGameContextEnable : IGameContextBehaviour, IEntityEnable<IGameContext> { }
     public interface IGameContextDisable : IGameContextBehaviour, IEntityDisable<IGameContext> { }
 

@@ -15,12 +15,4 @@ namespace AtomicEntities.PlayerContext.Core
     public abstract class ScenePlayerContextInstaller : MonoEntityInstaller<IPlayerContext>
     {
     }
-
-    /// <summary>
-    /// An installer held as data rather than as a component.
-    /// </summary>
-    public abstract class PlayerContextInstaller
-    {
-        public abstract void Install(IPlayerContext context);
-    }
 }

@@ -53,7 +53,5 @@ namespace Modules.GOAP
         }
 
         private bool Get(string key) => _facts.TryGetValue(key, out var value) && value;
-
-        public override string ToString() => string.Join(",", _facts.Where(f => f.Value).Select(f => f.Key));
     }
 }
