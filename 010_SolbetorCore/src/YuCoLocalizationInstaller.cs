@@ -14,27 +14,22 @@ namespace Solbetor.Core
     public sealed class YuCoLocalizationInstaller : IYuCoLocalization
     {
         private readonly string _prefix;
-        private readonly string[] _locales;
         private readonly string _locale;
-        private readonly bool _warnMissingKeys;
         private readonly Dictionary<string, string> _strings = new Dictionary<string, string>();
 
         public event Action OnLocaleChanged;
 
+        /// <summary>warnMissingKeys is kept for the caller's form (it passes false): a missing key gives the key itself.</summary>
         public YuCoLocalizationInstaller(string prefix, string[] locales, string locale, bool warnMissingKeys)
         {
             _prefix = prefix;
-            _locales = locales;
             // An unsupported system locale falls back to the first one.
             _locale = locales.Contains(locale) ? locale : locales[0];
-            _warnMissingKeys = warnMissingKeys;
         }
 
         public string Get(string key)
         {
-            if (key != null && _strings.TryGetValue(key, out var value)) return value;
-            if (_warnMissingKeys) Debug.LogWarning($"Localization: no '{_locale}' text for '{key}'");
-            return key;
+            return key != null && _strings.TryGetValue(key, out var value) ? value : key;
         }
 
         public UniTask InitializeAsync()

@@ -7,7 +7,7 @@ namespace Solbetor.GameFlow
     /// </summary>
     public sealed class YuGfGamePlayEventBus
     {
-        private static event Action<YuGfGamePlayEventBus> Published;
+        internal static event Action<YuGfGamePlayEventBus> Published;
 
         public YuGfGamePlayState NewPlayState { get; private set; }
 
@@ -15,9 +15,6 @@ namespace Solbetor.GameFlow
         {
             Published?.Invoke(new YuGfGamePlayEventBus { NewPlayState = newPlayState });
         }
-
-        internal static void Add(Action<YuGfGamePlayEventBus> handler) => Published += handler;
-        internal static void Remove(Action<YuGfGamePlayEventBus> handler) => Published -= handler;
     }
 
     /// <summary>
@@ -29,12 +26,12 @@ namespace Solbetor.GameFlow
 
         public void Subscribe()
         {
-            YuGfGamePlayEventBus.Add(Raise);
+            YuGfGamePlayEventBus.Published += Raise;
         }
 
         public void Unsubscribe()
         {
-            YuGfGamePlayEventBus.Remove(Raise);
+            YuGfGamePlayEventBus.Published -= Raise;
         }
 
         private void Raise(YuGfGamePlayEventBus e)

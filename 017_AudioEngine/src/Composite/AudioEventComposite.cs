@@ -31,7 +31,7 @@ namespace AudioEngine.Composite
             if (_variants == null)
             {
                 _variants = new List<AudioClip>();
-                foreach (var clip in _clips ?? Array.Empty<AudioClip>())
+                foreach (var clip in _clips)
                     if (clip) _variants.Add(clip);
             }
             if (_variants.Count == 0) return;
