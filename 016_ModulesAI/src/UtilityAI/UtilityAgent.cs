@@ -8,16 +8,10 @@ namespace Modules.UtilityAI
         bool Evaluate(out T choice);
     }
 
-    /// <summary>Picks one of the scored decisions.</summary>
-    public interface IUtilityStrategy
+    /// <summary>The highest score wins; of equal scores the first added.</summary>
+    public sealed class MaxStrategy
     {
         /// <summary>The index of the chosen score, or -1 for none; unavailable ones are null.</summary>
-        int Choose(IReadOnlyList<double?> scores);
-    }
-
-    /// <summary>The highest score wins; of equal scores the first added.</summary>
-    public sealed class MaxStrategy : IUtilityStrategy
-    {
         public static MaxStrategy Default { get; } = new();
 
         public int Choose(IReadOnlyList<double?> scores)
@@ -31,11 +25,11 @@ namespace Modules.UtilityAI
 
     public sealed class UtilityAgent<T> : IUtilityAgent<T>
     {
-        private readonly IUtilityStrategy _strategy;
+        private readonly MaxStrategy _strategy;
         private readonly List<(T choice, Decision decision)> _decisions;
         private readonly List<double?> _scores = new();
 
-        private UtilityAgent(IUtilityStrategy strategy, List<(T, Decision)> decisions)
+        private UtilityAgent(MaxStrategy strategy, List<(T, Decision)> decisions)
         {
             _strategy = strategy;
             _decisions = decisions;
@@ -54,10 +48,10 @@ namespace Modules.UtilityAI
 
         public sealed class Builder
         {
-            private IUtilityStrategy _strategy;
+            private MaxStrategy _strategy;
             private readonly List<(T, Decision)> _decisions = new();
 
-            public Builder SetStrategy(IUtilityStrategy strategy)
+            public Builder SetStrategy(MaxStrategy strategy)
             {
                 _strategy = strategy;
                 return this;
