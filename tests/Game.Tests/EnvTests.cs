@@ -73,11 +73,11 @@ namespace Game.Tests
             var clock = Boot();
 
             clock.SetTime(6, 0);
-            Assert.True(Vector3.Distance(new Vector3(20f, 0f, 0f), clock.Sun.position) < 0.001f);
-            Assert.True(Vector3.Distance(new Vector3(-20f, 0f, 0f), clock.Moon.position) < 0.001f);
+            Run.Near(new Vector3(20f, 0f, 0f), clock.Sun.position, 0.001f);
+            Run.Near(new Vector3(-20f, 0f, 0f), clock.Moon.position, 0.001f);
             clock.SetTime(12, 0);
-            Assert.True(Vector3.Distance(new Vector3(0f, 10f, 0f), clock.Sun.position) < 0.001f);
-            Assert.True(Vector3.Distance(new Vector3(0f, -10f, 0f), clock.Moon.position) < 0.001f);
+            Run.Near(new Vector3(0f, 10f, 0f), clock.Sun.position, 0.001f);
+            Run.Near(new Vector3(0f, -10f, 0f), clock.Moon.position, 0.001f);
         }
 
         [Fact]

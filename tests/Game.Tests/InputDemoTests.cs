@@ -14,23 +14,6 @@ namespace Game.Tests
             return Object.FindFirstObjectByType<T>();
         }
 
-        /// <summary>Applies input lines as the host does: each line, or "wait N", is followed by its frames.</summary>
-        private static void Play(params string[] lines)
-        {
-            foreach (var line in lines)
-            {
-                var parts = line.Split(' ');
-                var count = parts[0] == "wait" ? int.Parse(parts[1]) : 1;
-                if (parts[0] != "wait")
-                    Assert.True(EngineLoop.Input(line));
-                for (var i = 0; i < count; i++)
-                    EngineLoop.Frame();
-            }
-        }
-
-        private static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 0.02f) =>
-            Assert.True((expected - actual).magnitude < tolerance, $"expected {expected}, got {actual}");
-
         private static void AssertAngle(float expected, float actual) => Assert.InRange(Mathf.DeltaAngle(expected, actual), -0.1f, 0.1f);
 
         [Fact]
@@ -38,11 +21,11 @@ namespace Game.Tests
         {
             var look = Open<CameraLook>("InputDemo_CameraLook", 1);
 
-            Play("press 1200 500", "pointer 1300 600", "pointer 1300 1600");
+            Run.Lines("press 1200 500", "pointer 1300 600", "pointer 1300 1600");
             AssertAngle(-80f, look.transform.eulerAngles.x);
             AssertAngle(10f, look.transform.eulerAngles.y);
 
-            Play("pointer 1300 1500", "release", "pointer 1500 1500");
+            Run.Lines("pointer 1300 1500", "release", "pointer 1500 1500");
             AssertAngle(-70f, look.transform.eulerAngles.x);
             AssertAngle(10f, look.transform.eulerAngles.y);
         }
@@ -52,9 +35,9 @@ namespace Game.Tests
         {
             var mover = Open<JoystickMover>("InputDemo_Joystick", 1);
 
-            Play("press 325 250", "wait 59", "pointer 250 1000", "wait 29", "release", "wait 10");
+            Run.Lines("press 325 250", "wait 59", "pointer 250 1000", "wait 29", "release", "wait 10");
 
-            AssertNear(new Vector3(2.5f, 0f, 2.5f), mover.transform.position);
+            Run.Near(new Vector3(2.5f, 0f, 2.5f), mover.transform.position, 0.02f);
         }
 
         [Fact]
@@ -64,16 +47,16 @@ namespace Game.Tests
             Assert.True(fps.controller.isGrounded);
             Assert.Equal(1f, fps.transform.position.y, 2);
 
-            Play("press 1200 500", "pointer 1300 530", "release");
+            Run.Lines("press 1200 500", "pointer 1300 530", "release");
             var yaw = 100f * 10f / 60f;
             AssertAngle(yaw, fps.transform.eulerAngles.y);
             AssertAngle(-5f, fps.cameraTransform.localEulerAngles.x);
 
-            Play("press 250 250", "pointer 250 1000", "wait 59", "release");
+            Run.Lines("press 250 250", "pointer 250 1000", "wait 59", "release");
             var forward = Quaternion.Euler(0f, yaw, 0f) * Vector3.forward;
-            AssertNear(new Vector3(0f, 1f, 0f) + forward * 6f, fps.transform.position, 0.05f);
+            Run.Near(new Vector3(0f, 1f, 0f) + forward * 6f, fps.transform.position, 0.05f);
 
-            Play("press 1700 200", "release", "wait 20", "press 1700 200", "release");
+            Run.Lines("press 1700 200", "release", "wait 20", "press 1700 200", "release");
             Assert.False(fps.controller.isGrounded);
             var top = 0f;
             for (var i = 0; i < 100; i++)
@@ -90,19 +73,19 @@ namespace Game.Tests
         {
             var tps = Open<TPS_Mobile_Controller>("InputDemo_TPS", 40);
 
-            Play("press 1200 500", "pointer 1300 400");
+            Run.Lines("press 1200 500", "pointer 1300 400");
             AssertAngle(20f, tps.cameraPivot.eulerAngles.x);
             AssertAngle(20f, tps.cameraPivot.eulerAngles.y);
-            Play("pointer 1300 -1000", "release");
+            Run.Lines("pointer 1300 -1000", "release");
             AssertAngle(70f, tps.cameraPivot.eulerAngles.x);
 
-            Play("press 250 250", "pointer 250 1000", "wait 59", "release");
+            Run.Lines("press 250 250", "pointer 250 1000", "wait 59", "release");
             var forward = Quaternion.Euler(0f, 20f, 0f) * Vector3.forward;
-            AssertNear(new Vector3(0f, 1f, 0f) + forward * 6f, tps.transform.position, 0.05f);
+            Run.Near(new Vector3(0f, 1f, 0f) + forward * 6f, tps.transform.position, 0.05f);
             AssertAngle(20f, tps.transform.eulerAngles.y);
-            AssertNear(tps.transform.position + Vector3.up * 1.3f, tps.cameraPivot.position);
+            Run.Near(tps.transform.position + Vector3.up * 1.3f, tps.cameraPivot.position, 0.02f);
 
-            Play("press 1700 200", "release", "wait 10");
+            Run.Lines("press 1700 200", "release", "wait 10");
             Assert.False(tps.controller.isGrounded);
             Assert.True(tps.transform.position.y > 1.5f);
         }
@@ -113,20 +96,20 @@ namespace Game.Tests
             var demo = Open<HoldButtonDemo>("InputDemo_HoldButton", 1);
             var cube = demo.demoObject;
 
-            Play("press 1700 200", "wait 59");
+            Run.Lines("press 1700 200", "wait 59");
             Assert.Equal(2f, cube.localScale.x, 3);
             var colour = cube.GetComponent<Renderer>().material.color;
             Assert.Equal(1f / 3f, colour.r, 3);
             Assert.Equal(2f / 3f, colour.b, 3);
 
-            Play("wait 180");
+            Run.Frames(180);
             Assert.Equal(4f, cube.localScale.x, 3);
             Assert.Equal(Color.red, cube.GetComponent<Renderer>().material.color);
             var spin = cube.eulerAngles.y;
-            Play("wait 1");
+            Run.Frames(1);
             Assert.Equal(1000f / 60f, Mathf.DeltaAngle(spin, cube.eulerAngles.y), 2);
 
-            Play("release", "wait 29");
+            Run.Lines("release", "wait 29");
             Assert.Equal(1f + 3f * Mathf.Pow(11f / 12f, 30), cube.localScale.x, 3);
         }
 
@@ -135,14 +118,14 @@ namespace Game.Tests
         {
             var fps = Open<FPS_Controller_Demo>("InputDemo_FPS", 1);
 
-            Play("press 50 50", "pointer 250 1000");
+            Run.Lines("press 50 50", "pointer 250 1000");
             Assert.Equal(Vector2.zero, fps.joystick.Direction);
-            Play("release", "press 250 250", "pointer 1200 500", "pointer 1300 600");
+            Run.Lines("release", "press 250 250", "pointer 1200 500", "pointer 1300 600");
             Assert.Equal(Vector2.zero, fps.touchField.Delta);
-            Play("release", "press 1200 500", "pointer 1300 600");
+            Run.Lines("release", "press 1200 500", "pointer 1300 600");
             Assert.Equal(new Vector2(100f, 100f), fps.touchField.ConsumeDelta());
             Assert.Equal(Vector2.zero, fps.touchField.Delta);
-            Play("release");
+            Run.Lines("release");
         }
     }
 }

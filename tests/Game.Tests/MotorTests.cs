@@ -9,11 +9,6 @@ namespace Game.Tests
 {
     public class MotorTests
     {
-        private static void Input(params string[] lines)
-        {
-            foreach (var line in lines) Assert.True(EngineLoop.Input(line));
-        }
-
         /// <summary>Opens Noname_LetsPlay and lets its human fall onto its floor.</summary>
         private static (GameObject human, YuKiMotor motor) Landed(params string[] input)
         {
@@ -38,14 +33,12 @@ namespace Game.Tests
             Assert.Equal("MotorFloor", motor.GroundingStatus.GroundCollider.name);
             Assert.Single(log.Lines, "Human landed");
 
-            Input("walk 1 0");
-            Run.Frames(30);
+            Run.Lines("walk 1 0", "wait 29");
             Assert.True(human.transform.position.x > -19f);
             Assert.Equal(0f, human.transform.position.y, 2);
             Assert.True(human.transform.forward.x > 0.9f);
 
-            Input("walk 0 0", "jump");
-            Run.Frames(10);
+            Run.Lines("walk 0 0", "jump", "wait 8");
             Assert.True(human.transform.position.y > 0.5f);
             Run.Frames(60);
             Assert.Equal(0f, human.transform.position.y, 2);
@@ -58,13 +51,11 @@ namespace Game.Tests
             var (human, motor) = Landed();
             var start = human.transform.position;
 
-            Input("stun", "walk 1 0", "jump");
-            Run.Frames(30);
+            Run.Lines("stun", "walk 1 0", "jump", "wait 27");
             Assert.Equal(start, human.transform.position);
 
             // The kept intent moves the human once it recovers.
-            Input("stun");
-            Run.Frames(30);
+            Run.Lines("stun", "wait 29");
             Assert.True(human.transform.position.x > start.x + 1f);
         }
 
@@ -79,13 +70,11 @@ namespace Game.Tests
             Assert.True(landed.isPlaying);
             Assert.False(running.isPlaying);
 
-            Input("walk 0 1");
-            Run.Frames(10);
+            Run.Lines("walk 0 1", "wait 9");
             Assert.True(running.isPlaying);
 
             // A jump leaves the ground: the running dust stops, and the next landing bursts again.
-            Input("jump");
-            Run.Frames(5);
+            Run.Lines("jump", "wait 4");
             Assert.False(running.isPlaying);
             Run.Frames(60);
             Assert.Equal(2, log.Lines.Count(l => l == "Particles: LandPoof play"));
@@ -99,8 +88,7 @@ namespace Game.Tests
             wall.transform.position = new Vector3(-17f, 1f, 0f);
             wall.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 10f);
 
-            Input("walk 1 0");
-            Run.Frames(60);
+            Run.Lines("walk 1 0", "wait 59");
             Assert.InRange(human.transform.position.x, -18.1f, -17.99f);
             Assert.True(motor.GroundingStatus.IsStableOnGround);
 

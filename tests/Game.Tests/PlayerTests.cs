@@ -23,8 +23,6 @@ namespace Game.Tests
         private static YuCaCameraView View => Context.GetCameraManager().CameraView;
         private static IMountable Cart => GameObject.Find("Cart").GetComponent<SceneGameEntity>().GetMountable();
 
-        private static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.01f, $"{expected} != {actual}");
-
         [Fact]
         public void KeysMoveThePlayerThroughItsIntentAndTheMouseTurnsTheCamera()
         {
@@ -32,8 +30,7 @@ namespace Game.Tests
             Assert.True(Player.position.x > 1.5f);
             Assert.Equal(-4f, Player.position.z, 2);
 
-            EngineLoop.Input("mouse 100 0");
-            Run.Frames(30);
+            Run.Lines("mouse 100 0", "wait 29");
             Assert.Equal(20f, Camera.eulerAngles.y, 1);
             // The player faces where the camera looks (the follower view).
             Assert.Equal(20f, Player.eulerAngles.y, 0);
@@ -43,13 +40,13 @@ namespace Game.Tests
         public void ThePlayerAndItsCameraSpawnAtSpawnPointZeroAndTheCameraTurnsWithThePlatform()
         {
             Run.LetsPlay(Ready);
-            Near(new Vector3(0f, 0f, -4f), Player.position);
+            Run.Near(new Vector3(0f, 0f, -4f), Player.position);
             Assert.Equal("Player", Player.tag);
             var manager = Context.GetCameraManager();
             Assert.Same(Context.transform, manager.transform.parent);
             Assert.NotNull(manager.GetComponent<MotorCameraBinding>());
             // The camera follows the motor's body: 1.6 m up, 4 m behind, pitched 15°.
-            Near(Vector3.up * 1.6f - Quaternion.Euler(15f, 0f, 0f) * Vector3.forward * 4f, Camera.position - Player.position);
+            Run.Near(Vector3.up * 1.6f - Quaternion.Euler(15f, 0f, 0f) * Vector3.forward * 4f, Camera.position - Player.position);
 
             // Standing on the cart (a kinematic body) binds the camera's rotation to it.
             var cart = GameObject.Find("Cart").GetComponent<Rigidbody>();
@@ -66,14 +63,12 @@ namespace Game.Tests
             using var log = Run.LetsPlay(Ready, "key E down", Transition, "key E up");
             Assert.Equal(YuCaCameraView.MountedFollower, View);
             Assert.Same(Context.GetGameEntity(), Cart.Occupant);
-            Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
+            Run.Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
 
-            EngineLoop.Input("key E down");
-            Run.Frames(40);
-            EngineLoop.Input("key E up");
+            Run.Lines("key E down", "wait 39", "key E up");
             Assert.Equal(YuCaCameraView.Follower, View);
             Assert.Null(Cart.Occupant);
-            Near(new Vector3(1.2f, 0f, -2f), Player.position);
+            Run.Near(new Vector3(1.2f, 0f, -2f), Player.position);
             Assert.Equal(new[] { "ProcessBegin", "ProcessComplete", "ProcessBegin", "ProcessComplete" }, log.Lines.Where(l => l.StartsWith("Process")));
         }
 
@@ -81,7 +76,7 @@ namespace Game.Tests
         public void InputIsBlockedWhileMountedAndInTheUiMap()
         {
             Run.LetsPlay(Ready, "key E down", Transition, "key E up", "key W down", "wait 30", "key W up");
-            Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
+            Run.Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
 
             // Disabling the context ends the ride: the cart is free and the camera follows again.
             var context = Context;
@@ -93,8 +88,7 @@ namespace Game.Tests
             YuInInput.PlayerDefault.SwitchMapToUI();
             try
             {
-                EngineLoop.Input("key W down");
-                Run.Frames(30);
+                Run.Lines("key W down", "wait 29");
                 Assert.Equal(-4f, Player.position.z, 2);
             }
             finally

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -26,13 +25,28 @@ namespace Game.Tests
         public static void Host(string scene, int frames, params string[] input) =>
             global::Host.Program.Run(scene, frames, new StringReader(string.Join("\n", input)));
 
-        /// <summary>Runs Noname_LetsPlay through the input lines (a frame a line, N for "wait N") and returns its log.</summary>
+        /// <summary>Runs Noname_LetsPlay through the input lines and returns its log.</summary>
         public static LogCapture LetsPlay(params string[] lines)
         {
             var log = new LogCapture();
-            Host("Noname_LetsPlay", lines.Sum(l => l.StartsWith("wait ") ? int.Parse(l.Substring(5)) : 1), lines);
+            Host("Noname_LetsPlay", 0);
+            Lines(lines);
             return log;
         }
+
+        /// <summary>Applies input lines as the host does: each line is followed by a frame, "wait N" by N frames.</summary>
+        public static void Lines(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                var wait = line.StartsWith("wait ");
+                if (!wait) Assert.True(EngineLoop.Input(line), line);
+                Frames(wait ? int.Parse(line.Substring(5)) : 1);
+            }
+        }
+
+        public static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
+            Assert.True((expected - actual).magnitude < tolerance, $"expected {expected}, got {actual}");
 
         public static void Frames(int count)
         {
