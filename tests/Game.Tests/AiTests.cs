@@ -28,12 +28,10 @@ namespace Game.Tests
             {
                 var go = new GameObject("Player");
                 go.SetActive(false);
-                go.transform.position = new Vector3(0f, 0f, 40f);
                 go.AddComponent<CapsuleCollider>().center = Vector3.up;
-                go.AddComponent<TransformInstaller>().Set("_transform", go.transform).Set("_elements", new TransformElementsInstaller());
-                go.AddComponent<GameTagsInstaller>().Set("_gameTags", new GameTags().Set("_tags", new[] { "Player", "Damageable" }));
-                go.AddComponent<CarryableTransferInstaller>().Set("_carryableTransfer", new CarryableTransfer().Set("_isActive", new ReactiveBool(true)));
-                go.AddComponent<SceneGameEntity>();
+                SceneParts.Installers(SceneParts.Entity(go, new Vector3(0f, 0f, 40f)),
+                    (typeof(GameTagsInstaller), "_gameTags", new GameTags().Set("_tags", new[] { "Player", "Damageable" })),
+                    (typeof(CarryableTransferInstaller), "_carryableTransfer", new CarryableTransfer().Set("_isActive", new ReactiveBool(true))));
                 go.SetActive(true);
             }
             Run.Frames(frames);
@@ -41,38 +39,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SensorsFindTheBallAndThePlayerInRange()
+        public void EnemySensesDecidesAndPlansThenFetchesTheBallAndThrowsItAtThePlayer()
         {
             using var log = Play(5, player: true);
-
             Assert.Equal("Ball", ((Component)Enemy.GetAiCarryableTarget().Value).name);
             Assert.Equal("Player", ((Component)Enemy.GetAiEnemyTarget().Value).name);
             Assert.Equal(12f, Enemy.GetAiEnemyTargetRadius().Value);
-        }
 
-        [Fact]
-        public void DecisionFollowsWhatIsAvailable()
-        {
-            using var log = Play(240, player: false);
-            Assert.Equal(new[] { "Enemy decides Carryable", "Enemy decides None" }, log.Lines.Where(l => l.StartsWith("Enemy decides")));
-
-            using var withPlayer = Play(240, player: true);
-            Assert.Equal(new[] { "Enemy decides Carryable", "Enemy decides AttackPlayer" }, withPlayer.Lines.Where(l => l.StartsWith("Enemy decides")).Take(2));
-        }
-
-        [Fact]
-        public void PlanFetchesTheBallThenAttacks()
-        {
-            using var log = Play(240, player: true);
-
-            Assert.Equal(new[] { "Enemy plans [IdleAction]", "Enemy plans [PickupCarryableAction]", "Enemy plans [AttackPlayerAction]" },
-                log.Lines.Where(l => l.StartsWith("Enemy plans")).Take(3));
-        }
-
-        [Fact]
-        public void EnemyWalksToTheBallPicksItUpAndThrowsItAtThePlayer()
-        {
-            using var log = Play(60, player: true);
+            Run.Frames(55);
             Assert.InRange(Enemy.transform.position.z, 32f, 33.5f);
             Assert.Contains("Enemy picks up the ball", log.Lines);
 
@@ -80,12 +54,17 @@ namespace Game.Tests
             Assert.Equal(new[] { "Enemy picks up the ball", "Enemy throws the ball", "Ball hits Player" },
                 log.Lines.Where(l => l.StartsWith("Enemy picks") || l.StartsWith("Enemy throws") || l.StartsWith("Ball hits P")).Take(3));
             Assert.Equal(0f, Vector3.Angle(Enemy.transform.forward, Vector3.forward), 0);
+            Assert.Equal(new[] { "Enemy decides Carryable", "Enemy decides AttackPlayer" }, log.Lines.Where(l => l.StartsWith("Enemy decides")).Take(2));
+            Assert.Equal(new[] { "Enemy plans [IdleAction]", "Enemy plans [PickupCarryableAction]", "Enemy plans [AttackPlayerAction]" },
+                log.Lines.Where(l => l.StartsWith("Enemy plans")).Take(3));
 
+            // Without a player it fetches the ball, then stands idle.
             using var idle = Play(120, player: false);
             var position = Enemy.transform.position;
-            Run.Frames(60);
+            Run.Frames(120);
             Assert.Equal("IdleAction", Plan);
             Assert.Equal(position, Enemy.transform.position);
+            Assert.Equal(new[] { "Enemy decides Carryable", "Enemy decides None" }, idle.Lines.Where(l => l.StartsWith("Enemy decides")));
         }
 
         private static KeyValuePair<string, bool> Fact(string name) => new(name, true);

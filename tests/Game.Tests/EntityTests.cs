@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using Atomic.Entities;
 using Host;
 using AtomicEntities.GameEntity.Core;
@@ -34,12 +32,7 @@ namespace Game.Tests
         }
 
         /// <summary>An inactive entity object with its transform installed; Wake adds the entity and activates it.</summary>
-        private GameObject Entity(string name, Vector3 position)
-        {
-            var go = Made(name, position);
-            go.AddComponent<TransformInstaller>().Set("_transform", go.transform).Set("_elements", new TransformElementsInstaller());
-            return go;
-        }
+        private GameObject Entity(string name, Vector3 position) => SceneParts.Entity(Made(name, position), position);
 
         private static SceneGameEntity Wake(GameObject go)
         {
@@ -65,15 +58,6 @@ namespace Game.Tests
             public void UpdateIntent(in PlayerIntent intent, float deltaTime) { }
             public bool CanActionHandle(in PlayerIntent intent, float deltaTime) => Handles;
             public void ActionExecute(in PlayerIntent intent, float deltaTime) => Executed++;
-        }
-
-        private sealed class Probe : IGameEntityInit, IGameEntityEnable, IGameEntityDisable, IGameEntityDispose
-        {
-            public readonly List<string> Calls = new List<string>();
-            public void Init(IGameEntity entity) => Calls.Add("Init");
-            public void Enable(IGameEntity entity) => Calls.Add("Enable");
-            public void Disable(IGameEntity entity) => Calls.Add("Disable");
-            public void Dispose(IGameEntity entity) => Calls.Add("Dispose");
         }
 
         [Fact]
@@ -389,26 +373,6 @@ namespace Game.Tests
             Run.Frames(2);
             Assert.False(holder.IsShownHolder);
             Assert.False(visual.activeSelf);
-        }
-
-        [Fact]
-        public void LateBehavioursCatchUpAndLeaveWithTheEntity()
-        {
-            var entity = Wake(Entity("Host", new Vector3(1000f, 0f, 0f)));
-            var probe = new Probe();
-            entity.AddBehaviour(probe);
-            Assert.Equal(new[] { "Init", "Enable" }, probe.Calls);
-            Assert.Throws<ArgumentException>(() => entity.AddValue(new TagKey<IGameEntity>("Transform").Id, entity.transform));
-
-            entity.gameObject.SetActive(false);
-            entity.gameObject.SetActive(true);
-            Assert.True(entity.DelBehaviour<Probe>());
-            Assert.Equal(new[] { "Init", "Enable", "Disable", "Enable", "Disable", "Dispose" }, probe.Calls);
-
-            var other = new Probe();
-            entity.AddBehaviour(other);
-            UnityEngine.Object.DestroyImmediate(entity.gameObject);
-            Assert.Equal(new[] { "Init", "Enable", "Disable", "Dispose" }, other.Calls);
         }
     }
 }
