@@ -11,28 +11,21 @@ namespace Game.Tests
     {
         private const string Hold = "wait 40"; // past the crate's 0.5 s block after a pickup
 
-
         private static Carrier Carrier => (Carrier)GameObject.Find("Porter").GetComponent<SceneGameEntity>().GetCarrier();
         private static Transform Crate => GameObject.Find("Crate").transform;
         private static Rigidbody CrateBody => Crate.GetComponent<Rigidbody>();
         private static CarryableTransfer Station => (CarryableTransfer)GameObject.Find("Station").GetComponent<SceneGameEntity>().GetCarryableTransfer();
 
         [Fact]
-        public void PickupPutsTheCrateOnTheHoldPoint()
+        public void PickupPutsTheCrateOnTheHoldPointAndDropLetsItFallToTheFloor()
         {
             using var log = Run.LetsPlay("wait 20", "pickup", "wait 2");
-
             Assert.Contains("Porter picks up the crate", log.Lines);
             Assert.Equal("HoldPoint", Crate.parent.name);
             Assert.True(CrateBody.isKinematic);
             Assert.Equal(new Vector3(20f, 1.2f, 0.8f), Crate.position);
-        }
 
-        [Fact]
-        public void DropLetsTheCrateFallToTheFloor()
-        {
-            using var log = Run.LetsPlay("wait 20", "pickup", Hold, "drop", "wait 60");
-
+            Run.Lines("wait 38", "drop", "wait 60");
             Assert.False(Carrier.IsCarried);
             Assert.Null(Crate.parent);
             Assert.False(CrateBody.isKinematic);
@@ -42,19 +35,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HoldingAimChargesTheThrowOverItsDuration()
+        public void HoldingAimChargesTheThrowOverItsDurationAndTheThrownCrateFliesUnderGravity()
         {
             using var log = Run.LetsPlay("wait 20", "pickup", Hold, "charge", "wait 44");
-
             Assert.True(Carrier.IsThrowCharging);
             Assert.Equal(0.5f, Carrier.ThrowChargeNormalized, 1);
             Assert.Equal(3f, Carrier.CurrentThrowForce, 1);
-        }
 
-        [Fact]
-        public void ThrownCrateFliesUnderGravity()
-        {
-            using var log = Run.LetsPlay("wait 20", "pickup", Hold, "charge", "wait 100", "throw");
+            Run.Lines("wait 56", "throw");
             var body = CrateBody;
             var start = body.linearVelocity;
             var steps = 0;
@@ -73,18 +61,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PreviewShowsWhereTheChargedThrowLands()
+        public void PreviewShowsWhereTheChargedThrowLandsAndTheThrownCrateDisarmsTheStation()
         {
-            Run.LetsPlay("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100").Dispose();
+            using var log = Run.LetsPlay("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100");
             var line = GameObject.Find("Trajectory").GetComponent<LineRenderer>();
             var marker = GameObject.Find("TrajectoryHit");
-
             Assert.True(line.enabled);
             Assert.Equal(marker.transform.position, line.GetPosition(line.positionCount - 1));
             Assert.Equal(22.5f, marker.transform.position.x, 2);
             Assert.True(marker.transform.forward.x < 0f);
-            Run.LetsPlay("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100", "throw", "wait 1").Dispose();
-            Assert.False(GameObject.Find("Trajectory").GetComponent<LineRenderer>().enabled);
+
+            Run.Lines("throw", "wait 1");
+            Assert.False(line.enabled);
+            Run.Frames(39);
+            Assert.Contains("Crate hits Station", log.Lines);
+            Assert.False(Station.IsActive);
+            Assert.Equal("Station is empty", log.Lines.Last(l => l.StartsWith("Station")));
         }
 
         [Fact]
@@ -96,16 +88,6 @@ namespace Game.Tests
                 log.Lines.Where(l => l.Contains("Station")));
             Assert.True(Station.IsActive);
             Assert.False(GameObject.Find("Porter").transform.Find("Head").GetComponent<Solbetor.Core.YuCoVisualHolderMono>().IsShownHolder);
-        }
-
-        [Fact]
-        public void ThrownCrateDisarmsTheStation()
-        {
-            using var log = Run.LetsPlay("wait 20", "pickup", Hold, "turn 90", "charge", "wait 100", "throw", "wait 40");
-
-            Assert.Contains("Crate hits Station", log.Lines);
-            Assert.False(Station.IsActive);
-            Assert.Equal("Station is empty", log.Lines.Last(l => l.StartsWith("Station")));
         }
 
         [Fact]
@@ -131,8 +113,7 @@ namespace Game.Tests
             using (var log = Run.LetsPlay("turn 90", "wait 20", "hold", "wait 35", "unhold", "wait 2"))
             {
                 Station.Activate();
-                EngineLoop.Input("hold");
-                Run.Frames(60);
+                Run.Lines("hold", "wait 59");
                 Assert.Single(log.Lines, l => l.StartsWith("Porter takes"));
                 Assert.True(Station.IsActive);
             }
@@ -141,8 +122,7 @@ namespace Game.Tests
             {
                 GameObject.Find("Station").GetComponent<SceneGameEntity>().DelDamageableTag();
                 Run.Frames(40);
-                EngineLoop.Input("throw");
-                Run.Frames(40);
+                Run.Lines("throw", "wait 39");
                 Assert.Contains("Crate hits Station", log.Lines);
                 Assert.True(Station.IsActive);
             }

@@ -43,15 +43,6 @@ namespace Game.Tests
             _log.Dispose();
         }
 
-        private void Input(params string[] lines)
-        {
-            foreach (var line in lines)
-            {
-                Assert.True(EngineLoop.Input(line));
-                EngineLoop.Frame();
-            }
-        }
-
         /// <summary>Runs frames until the condition holds, for at most the given real seconds.</summary>
         private void Until(Func<bool> condition, double seconds = 15)
         {
@@ -87,10 +78,10 @@ namespace Game.Tests
         {
             Peer(new[] { "click Multiplayer", "click Host", "click Start Host", "wait 240", "click Start Game" }.Concat(peerLater.Length > 0 ? peerLater : new[] { "wait 3600" }).ToArray());
             Run.Host("Noname_MainMenu_Debug", 1);
-            Input("click Multiplayer", "click Client");
+            Run.Lines("click Multiplayer", "click Client");
             Until(() => Shown("[Connect]"));
             Assert.Contains(_log.Lines, l => l.StartsWith("[UI] 127.0.0.1:47778   Noname_Level_Debug   1/16   Lobby"));
-            Input("click Connect");
+            Run.Lines("click Connect");
             Until(() => Shown("Waiting for Host…") && Shown("Players 2/16"));
             Until(() => NetworkManager.Singleton.LocalClient.PlayerObject != null && Shown("Noname_Level_Debug   2/16"), 20);
         }
@@ -100,7 +91,7 @@ namespace Game.Tests
         {
             Run.Host("Noname_MainMenu_Debug", 2, "wait 1");
             Assert.Equal(new[] { "[UI] Noname", "[UI] [Single Player]", "[UI] [Multiplayer]", "[UI] [Exit]" }, _log.Lines.Where(l => l.StartsWith("[UI]")));
-            Input("click Multiplayer", "click Character · Capsule", "click Host", "type 999", "click Start Host");
+            Run.Lines("click Multiplayer", "click Character · Capsule", "click Host", "type 999", "click Start Host");
             Assert.True(Shown("[Character · Cube]") && Shown("Max Players (2–16)") && Shown("Enter a player limit from 2 to 16."));
             Assert.Null(NetworkManager.Singleton);
 
@@ -125,7 +116,7 @@ namespace Game.Tests
         public void SinglePlayerLoadsLevelSpawnsMovesCapturesCursorAndReturnsToMenu()
         {
             Run.Host("Noname_MainMenu_Debug", 1);
-            Input("click Single Player", "click Noname_Level_Debug");
+            Run.Lines("click Single Player", "click Noname_Level_Debug");
             Run.Frames(150);
             var player = UnityEngine.Object.FindFirstObjectByType<DebugPlayerContext>();
             Assert.Equal("Noname_Level_Debug", SceneManager.GetActiveScene().name);
@@ -135,20 +126,16 @@ namespace Game.Tests
             Assert.True(Shown("Noname_Level_Debug") && Shown("[Main Menu]"));
             Assert.True(Cursor.lockState == CursorLockMode.Locked && !Cursor.visible);
 
-            Input("key w down");
-            Run.Frames(59);
-            Input("key w up");
+            Run.Lines("key w down", "wait 59", "key w up");
             Assert.InRange(player.transform.position.z, 4.8f, 5.2f);
 
             // Pause frees the cursor and stops movement; a click in the game view captures again.
-            Input("key escape down", "key escape up", "key w down");
-            Run.Frames(30);
-            Input("key w up");
+            Run.Lines("key escape down", "key escape up", "key w down", "wait 30", "key w up");
             Assert.True(Cursor.visible && player.transform.position.z < 5.2f);
-            Input("press 900 500", "release");
+            Run.Lines("press 900 500", "release");
             Assert.True(Cursor.lockState == CursorLockMode.Locked && !Cursor.visible);
 
-            Input("click Main Menu");
+            Run.Lines("click Main Menu");
             Run.Frames(3);
             Assert.Equal("Noname_MainMenu_Debug", SceneManager.GetActiveScene().name);
             Assert.True(player == null && Cursor.visible);
@@ -159,12 +146,12 @@ namespace Game.Tests
         public void HostingRunsLobbyApprovesStartsAndSpawnsBySlot()
         {
             Run.Host("Noname_MainMenu_Debug", 1);
-            Input("click Multiplayer", "click Host", "click Start Host");
+            Run.Lines("click Multiplayer", "click Host", "click Start Host");
             Assert.True(Shown("Host Lobby") && Shown("127.0.0.1:47778") && Shown("Players 1/16") && Shown("[Start Game]"));
             Peer("click Multiplayer", "click Client", "sleep 1500", "wait 1", "click Connect", "wait 3600");
             Until(() => Shown("Players 2/16") && Shown("Host     ·     Client 1"));
             Until(() => !_log.Lines.Last().Contains("(disabled)") && _log.Lines.Contains("[UI] [Start Game]"));
-            Input("click Start Game");
+            Run.Lines("click Start Game");
             Until(() => Players().Length == 2);
             Assert.Equal(new[] { (0ul, new Vector3(-3f, 0f, 0f)), (1ul, new Vector3(3f, 0f, 0f)) },
                 Players().OrderBy(p => p.OwnerClientId).Select(p => (p.OwnerClientId, p.transform.position)));
@@ -173,7 +160,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void JoiningDiscoversConnectsAndGetsReady()
+        public void JoiningDiscoversConnectsGetsReadyAndMovesThroughTheHost()
         {
             JoinPeerHost();
             var own = Players().Single(p => p.OwnerClientId == NetworkManager.Singleton.LocalClientId);
@@ -181,16 +168,10 @@ namespace Game.Tests
             Assert.Equal(new Vector3(3f, 0f, 0f), own.transform.position);
             Assert.StartsWith("Debug Capsule", own.GetComponent<DebugPlayerContext>().Character.name);
             Assert.True(Shown("Noname_Level_Debug   2/16") && Cursor.lockState == CursorLockMode.Locked);
-        }
 
-        [Fact]
-        public void NetworkedMovementGoesThroughTheHost()
-        {
-            JoinPeerHost();
-            var own = Players().Single(p => p.OwnerClientId == 1);
-            Input("key w down");
+            Run.Lines("key w down");
             Until(() => own.transform.position.z > 2f);
-            Input("key w up");
+            Run.Lines("key w up");
             var at = own.transform.position.z;
             Run.Frames(60);
             Assert.InRange(own.transform.position.z - at, 0f, 1.3f);
@@ -224,7 +205,7 @@ namespace Game.Tests
         public void ApprovalRejectsStaleSessionUnknownCharacterAndFullSession()
         {
             Run.Host("Noname_MainMenu_Debug", 1);
-            Input("click Multiplayer", "click Host", "type 2", "click Start Host");
+            Run.Lines("click Multiplayer", "click Host", "type 2", "click Start Host");
             var session = UnityEngine.Object.FindFirstObjectByType<DebugMainMenu>().Get("_session");
             var info = session.GetType().GetProperty("Info").GetValue(session);
             var id = (string)info.GetType().GetField("id").GetValue(info);

@@ -57,6 +57,23 @@ namespace Game.Tests
             Assert.Equal((true, CursorLockMode.None, false), (Cursor.visible, Cursor.lockState, ControllerShown()));
             EngineLoop.Input("pause");
             Assert.Equal((false, CursorLockMode.Locked, true), (Cursor.visible, Cursor.lockState, ControllerShown()));
+
+            // On mobile the cursor stays shown on resume; the menu changes nothing.
+            var flow = YuCoSingletonBase<YuGfGameFlow>.Instance;
+            try
+            {
+                Application.isMobilePlatform = true;
+                flow.GamePlay = YuGfGamePlayState.Paused;
+                flow.GamePlay = YuGfGamePlayState.Playing;
+                Assert.Equal((true, true), (Cursor.visible, ControllerShown()));
+
+                flow.GamePlay = YuGfGamePlayState.Menu;
+                Assert.Equal((true, true), (Cursor.visible, ControllerShown()));
+            }
+            finally
+            {
+                Application.isMobilePlatform = false;
+            }
         }
 
         [Fact]
@@ -85,27 +102,6 @@ namespace Game.Tests
             Assert.Null(player.transform.parent);
             Assert.Equal(new Vector3(0f, 0f, -4f), player.transform.position);
             Assert.Equal(SceneManager.GetActiveScene(), player.gameObject.scene);
-        }
-
-        [Fact]
-        public void PlayStateRules_MobileKeepsCursorOnResume_MenuChangesNothing()
-        {
-            Run.Host("Noname_LetsPlay", 125);
-            var flow = YuCoSingletonBase<YuGfGameFlow>.Instance;
-            try
-            {
-                Application.isMobilePlatform = true;
-                flow.GamePlay = YuGfGamePlayState.Paused;
-                flow.GamePlay = YuGfGamePlayState.Playing;
-                Assert.Equal((true, true), (Cursor.visible, ControllerShown()));
-
-                flow.GamePlay = YuGfGamePlayState.Menu;
-                Assert.Equal((true, true), (Cursor.visible, ControllerShown()));
-            }
-            finally
-            {
-                Application.isMobilePlatform = false;
-            }
         }
 
         [Fact]

@@ -35,7 +35,7 @@ namespace Game.Tests
                 "State Playing", "Timer 00:00", "Timer 00:01" }, Session(log));
 
             MovePlayer(-7f, -5f, 2);
-            Assert.True((Player.GetTransform().position - new Vector3(0f, 0f, -4f)).magnitude < 0.01f);
+            Run.Near(new Vector3(0f, 0f, -4f), Player.GetTransform().position);
             MovePlayer(-3f, -6f, 20);
             Assert.False(GameObject.Find("Gem1"));
             MovePlayer(-11f, -5f, 20);
@@ -47,34 +47,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CancelAndDisposeEndTheSessionWithTheCancelResult()
-        {
-            using var log = Run.LetsPlay("wait 20", "session start", "wait 5", "session cancel", "wait 2");
-            Assert.Equal(new[] { "State Canceled", "Cancel: collected 0/2, lava hits 0, time 00:00", "Score 0/0", "Title '' task ''" }, Session(log)[^4..]);
-            Assert.StartsWith("Ground", Material("LavaStrip"));
-
-            // A new session starts when the player joins again; destroying the session cancels it.
-            EngineLoop.Input("session start");
-            Run.Frames(2);
-            MovePlayer(-3f, -6f, 20);
-            Object.Destroy(GameObject.Find("PlaySession"));
-            Run.Frames(1);
-            Assert.Equal(new[] { "Cancel: collected 1/2, lava hits 0, time 00:00", "Score 0/0", "Title '' task ''", "State Canceled" }, Session(log)[^4..]);
-            Assert.True(GameObject.Find("Gem1").activeSelf);
-            Assert.StartsWith("Ground", Material("LavaStrip"));
-        }
-
-        [Fact]
-        public void EachLandingOnLavaCountsOneHitWhateverTheFramesPhysicsStep()
+        public void CancelCountsEachLavaLandingOnceAndDisposeCancelsToo()
         {
             // A respawn places the player on the floor at once: a frame without a physics step
             // after it must not see the lava again.
             using var log = Run.LetsPlay("wait 20", "session start", "wait 2");
             for (var i = 0; i < 6; i++)
                 MovePlayer(-7f, -5f, 3);
-            EngineLoop.Input("session cancel");
+            Run.Lines("session cancel", "wait 2");
+            Assert.Equal(new[] { "State Canceled", "Cancel: collected 0/2, lava hits 6, time 00:00", "Score 0/0", "Title '' task ''" }, Session(log)[^4..]);
+            Assert.StartsWith("Ground", Material("LavaStrip"));
+
+            // A new session starts when the player joins again; destroying the session cancels it.
+            Run.Lines("session start", "wait 1");
+            MovePlayer(-3f, -6f, 20);
+            Object.Destroy(GameObject.Find("PlaySession"));
             Run.Frames(1);
-            Assert.Equal("Cancel: collected 0/2, lava hits 6, time 00:00", Session(log)[^3]);
+            Assert.Equal(new[] { "Cancel: collected 1/2, lava hits 0, time 00:00", "Score 0/0", "Title '' task ''", "State Canceled" }, Session(log)[^4..]);
+            Assert.True(GameObject.Find("Gem1").activeSelf);
+            Assert.StartsWith("Ground", Material("LavaStrip"));
         }
 
         [Fact]
@@ -87,8 +78,7 @@ namespace Game.Tests
             Assert.True(music.isPlaying);
 
             // Pausing leaves the music on; the menu stops it.
-            EngineLoop.Input("pause");
-            Run.Frames(1);
+            Run.Lines("pause");
             Assert.True(music.isPlaying);
             YuCoSingletonBase<YuGfGameFlow>.Instance.GamePlay = YuGfGamePlayState.Menu;
             Assert.False(music.isPlaying);
@@ -106,8 +96,7 @@ namespace Game.Tests
             var carrier = (Carrier)player.GetCarrier();
             var crate = GameObject.Find("Crate");
             carrier.Pickup(crate.GetComponent<SceneGameEntity>().GetCarryable());
-            EngineLoop.Input("mouse right down");
-            Run.Frames(40);
+            Run.Lines("mouse right down", "wait 39");
             Assert.True(carrier.IsThrowCharging);
             EngineLoop.Input("mouse right up");
 

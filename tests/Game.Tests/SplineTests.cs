@@ -173,11 +173,8 @@ namespace Game.Tests
             Assert.InRange(aligned.DeviationUpperBound, 0f, 0.05f);
             for (int i = 0; i < spline.Count; i++)
                 Assert.Equal(spline[i].Position, aligned.Spline[i].Position);
-        }
 
-        [Fact]
-        public void OptimizerAnalysisCountsSharpCornersOnlyWhereTheSplineContinues()
-        {
+            // Sharp corners count only where the spline continues through them.
             var square = new Spline(4, true);
             var open = new Spline(4, false);
             foreach (var corner in new[] { new Vector3(0, 0, 0), new Vector3(4, 0, 0), new Vector3(4, 0, 4), new Vector3(0, 0, 4) })
