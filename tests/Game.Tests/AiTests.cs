@@ -22,8 +22,9 @@ namespace Game.Tests
         /// <summary>Opens the scene; with a player, a stand-in as the enemy expects one (damageable, with an active transfer) stands at (0, 0, 40).</summary>
         private static LogCapture Play(int frames, bool player)
         {
-            var log = new LogCapture();
-            Run.Host("Noname_LetsPlay", 1);
+            Run.Host("Noname_LetsPlay", 0);
+            var log = new LogCapture(); // after the last run's enemy let go of its ball
+            Run.Frames(1);
             if (player)
             {
                 var go = new GameObject("Player");
