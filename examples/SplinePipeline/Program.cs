@@ -46,7 +46,7 @@ namespace SplinePipeline
         }
 
         /// <summary>Reads the vertices and faces of a Wavefront OBJ file; polygons become triangle fans.</summary>
-        private static Mesh ReadObj(string path)
+        public static Mesh ReadObj(string path)
         {
             var vertices = new List<Vector3>();
             var triangles = new List<int>();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Modules.Splines;
@@ -25,7 +24,7 @@ namespace Game.Tests
 
             public Pipeline()
             {
-                Analysis = new BeldeVioMeshAnalyzer().Analyze(ReadObj(Path.Combine(Folder(), "Data", "rail_loop.obj")), 0.001f);
+                Analysis = new BeldeVioMeshAnalyzer().Analyze(SplinePipeline.Program.ReadObj(Path.Combine(Folder(), "Data", "rail_loop.obj")), 0.001f);
                 var settings = BeldeVioMeshPathExtractionSettings.Default;
                 settings.sampleDistance = 1f;
                 Extraction = new BeldeVioMeshPathExtractor().Extract(Analysis, settings);
@@ -36,22 +35,6 @@ namespace Game.Tests
         }
 
         private static string Folder([CallerFilePath] string file = null) => Path.GetDirectoryName(file);
-
-        private static Mesh ReadObj(string path)
-        {
-            var vertices = new List<Vector3>();
-            var triangles = new List<int>();
-            foreach (string line in File.ReadLines(path))
-            {
-                string[] p = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                if (p.Length > 3 && p[0] == "v")
-                    vertices.Add(new Vector3(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture), float.Parse(p[3], CultureInfo.InvariantCulture)));
-                else if (p.Length > 3 && p[0] == "f")
-                    for (int i = 3; i < p.Length; i++)
-                        triangles.AddRange(new[] { int.Parse(p[1]) - 1, int.Parse(p[i - 1]) - 1, int.Parse(p[i]) - 1 });
-            }
-            return new Mesh { vertices = vertices.ToArray(), triangles = triangles.ToArray() };
-        }
 
         private static Mesh Box(Vector3 centre, Vector3 size, List<Vector3> vertices, List<int> triangles)
         {
