@@ -145,7 +145,6 @@ namespace Solbetor.Kinematic.Engine
             public void Add(Func<bool> member) => _members.Add(member);
             public void Remove(Func<bool> member) => _members.Remove(member);
             public void Add(IExpression<bool> member) => _members.Add(member.Invoke);
-            public void Remove(IExpression<bool> member) => _members.Remove(member.Invoke);
         }
     }
 }
