@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -55,6 +56,11 @@ namespace Host
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 if (line == "quit") return;
+                if (line.StartsWith("where "))
+                {
+                    Where(line.Substring(6).Trim());
+                    continue;
+                }
                 var parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 var count = 1;
                 if (parts[0] == "wait")
@@ -66,6 +72,19 @@ namespace Host
             }
 
             while (frames.HasValue && Step()) { }
+        }
+
+        /// <summary>
+        /// The input line "where NAME" (no frame runs): prints each object of that name with its
+        /// world position, rotation (Euler) and whether it is active, as the screen would show it.
+        /// </summary>
+        private static void Where(string name)
+        {
+            var found = UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None).Where(t => t.name == name).ToArray();
+            if (found.Length == 0) Debug.Log($"[where] {name}: none");
+            foreach (var t in found)
+                Debug.Log($"[where] {name} at {t.position.ToString("0.00", CultureInfo.InvariantCulture)} rot {t.eulerAngles.ToString("0", CultureInfo.InvariantCulture)}" +
+                          (t.gameObject.activeInHierarchy ? " active" : " inactive"));
         }
     }
 }

@@ -1,4 +1,4 @@
-// The AI enemy of Noname_LetsPlay (009 AI installers, 016): on a floor of its own it fetches a ball and throws it at the player when the player comes in range.
+// The AI enemy of Noname_LetsPlay (009 AI installers, 016): on a floor of its own it fetches a ball and throws it at the target station in its range.
 using System;
 using Atomic.Elements;
 using AtomicEntities.GameEntity.Core;
@@ -21,8 +21,9 @@ namespace Host
     {
         /// <summary>
         /// The enemy stands at (0, 0, 30) facing the ball 4 m ahead on a floor from z 27 to 41. It
-        /// senses items within 8 m and targets (damageable entities with an active transfer, as
-        /// the player) within 12 m; the log tells its decisions, plans, pickups and throws.
+        /// senses items within 8 m and targets (damageable entities with an active transfer) within
+        /// 12 m, as the target station at (0, 0.5, 40) while it holds its cargo; the log tells its
+        /// decisions, plans, pickups and throws.
         /// </summary>
         public static void Build()
         {
@@ -39,6 +40,15 @@ namespace Host
                 (typeof(InteractableInstaller), new object[] { "_interactable", new Interactable() }),
                 (typeof(CarryableInstaller), new object[] { "_carryable", new Carryable().Set("_rigidbody", ball.AddComponent<Rigidbody>()) }),
                 (typeof(CollisionDispatcherInstaller), new object[] { "_dispatcher", dispatcher, "_collision", new CollisionDispatcher() }));
+
+            var target = Entity("Target", new Vector3(0f, 0.5f, 40f));
+            target.AddComponent<BoxCollider>();
+            var transfer = new CarryableTransfer().Set("_isActive", new ReactiveBool(true));
+            transfer.OnActiveChanged += active => Debug.Log(active ? "Target holds its cargo" : "Target is empty");
+            Installers(target,
+                (typeof(GameTagsInstaller), new object[] { "_gameTags", new GameTags().Set("_tags", new[] { "Target", "Damageable" }) }),
+                (typeof(InteractableInstaller), new object[] { "_interactable", new Interactable() }),
+                (typeof(CarryableTransferInstaller), new object[] { "_carryableTransfer", transfer }));
 
             var enemy = Entity("Enemy", new Vector3(0f, 0f, 30f));
             var capsule = enemy.AddComponent<CapsuleCollider>();

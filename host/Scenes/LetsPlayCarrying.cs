@@ -23,9 +23,9 @@ namespace Host
         private static Action s_sendIntent;
 
         /// <summary>
-        /// The porter stands at (20, 0, 0) facing the crate; the station is 3 m to its right. Until
-        /// the player comes, input lines drive it: pickup, drop (interact presses), charge (holds
-        /// aim), throw (primary attack), hold / unhold (holds interact), turn DEG (its heading).
+        /// The porter, a scene actor beside the player, stands at (20, 0, 0) facing the crate; the
+        /// station is 3 m to its right. Input lines drive it: pickup, drop (interact presses), charge
+        /// (holds aim), throw (primary attack), hold / unhold (holds interact), turn DEG (its heading).
         /// </summary>
         public static void Build()
         {

@@ -22,9 +22,8 @@ namespace Host
         private static Func<string, bool> s_interactInput;
 
         /// <summary>
-        /// The visitor stands where the player will: it faces the lever (its selection) and stands
-        /// in the zones (its interact capsule). The input line "interact" presses interact for it
-        /// until the player's input comes into the build.
+        /// The visitor, a scene actor beside the player, faces the lever (its selection) and stands
+        /// in the zones (its interact capsule). The input line "interact" presses interact for it.
         /// </summary>
         public static void Build()
         {
@@ -90,6 +89,20 @@ namespace Host
             spikesEdge.AddComponent<SphereCollider>().isTrigger = true;
             spikesEdge.AddComponent<InteractableZoneProxy>().Set("_interactableZone", spikes);
 
+            // Two switches north-east of the lever forward to two bulbs: one in turn (and the next after
+            // a delay, with a relay click), one at random (and again at random after a delay).
+            var bulbs = new[] { Bulb("BulbA", new Vector3(5f, 0f, 7f)), Bulb("BulbB", new Vector3(7f, 0f, 7f)) };
+            Installers(Switch("CycleSwitch", new Vector3(5f, 0f, 4f)),
+                (typeof(SelectableInstaller), new object[] { "_selectable", new Selectable() }),
+                (typeof(InteractableInstaller), new object[] { "_interactable", new Interactable() }),
+                (typeof(CycleInteractableInstaller), new object[] { "_targets", bulbs }),
+                (typeof(CycleDelayInteractableInstaller), new object[] { "_targets", bulbs, "_cycleIndex", 1, "_executeAfterInteract", Sound("relay_click") }));
+            Installers(Switch("DiceSwitch", new Vector3(7f, 0f, 4f)),
+                (typeof(SelectableInstaller), new object[] { "_selectable", new Selectable() }),
+                (typeof(InteractableInstaller), new object[] { "_interactable", new Interactable() }),
+                (typeof(RandomInteractableInstaller), new object[] { "_targets", bulbs }),
+                (typeof(RandomDelayInteractableInstaller), new object[] { "_targets", bulbs, "_executeAfterInteract", Sound("dice_roll") }));
+
             var visitorEntity = visitor.GetComponent<SceneGameEntity>();
             EngineLoop.InputHandlers.Remove(s_interactInput);
             s_interactInput = line =>
@@ -100,6 +113,27 @@ namespace Host
                 return true;
             };
             EngineLoop.InputHandlers.Add(s_interactInput);
+        }
+
+        /// <summary>A bulb that toggles its light when interacted with and logs the light's state.</summary>
+        private static SceneGameEntity Bulb(string name, Vector3 position)
+        {
+            var bulb = Entity(name, position);
+            var light = Child(bulb, "Light", Vector3.up).gameObject;
+            var changed = new UnityEvent<bool>();
+            changed.AddListener(on => Debug.Log($"{name} {(on ? "on" : "off")}"));
+            Installers(bulb,
+                (typeof(InteractableInstaller), new object[] { "_interactable", new Interactable() }),
+                (typeof(ToggleInteractableInstaller), new object[]
+                    { "_toggleables", new Toggleable[] { bulb.AddComponent<VisibleToggleable>().Set("_gameObjects", new[] { light }) }, "_onValueChanged", changed }));
+            return bulb.GetComponent<SceneGameEntity>();
+        }
+
+        private static GameObject Switch(string name, Vector3 position)
+        {
+            var go = Entity(name, position);
+            go.AddComponent<BoxCollider>();
+            return go;
         }
 
         private static T Zone<T>(string name, Vector3 position) where T : BaseInteractableZone

@@ -19,14 +19,15 @@ namespace Host
     {
         /// <summary>
         /// Fills the player-context prefab: the player spawns with it at spawn point 0, (0, 0, -4)
-        /// facing +z, on a floor of its own, with a cart 2 m ahead. Keys (W A S D, E interact,
-        /// Space jump) drive it; the mouse turns the camera.
+        /// facing +z, with a cart 2 m ahead, on a floor (x -6 to 10, z -9 to 8) that holds the
+        /// visitor's lever and zones and joins the carrying floor at x 10. Keys (W A S D, E
+        /// interact, Space jump) drive it; the mouse turns the camera.
         /// </summary>
         public static void Install(GameObject playerContext)
         {
             var floor = new GameObject("PlayerFloor").AddComponent<BoxCollider>();
-            floor.transform.position = new Vector3(0f, -0.5f, -5f);
-            floor.size = new Vector3(12f, 1f, 8f);
+            floor.transform.position = new Vector3(2f, -0.5f, -0.5f);
+            floor.size = new Vector3(16f, 1f, 17f);
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             camera.AddComponent<CinemachineBrain>();

@@ -34,7 +34,7 @@ namespace Host
             Ground("LavaStrip", new Vector3(-7f, -0.5f, -5f), new Vector3(2f, 1f, 8f), SurfaceType.Lava, material);
             Ground("Island", new Vector3(-11f, -0.5f, -5f), new Vector3(6f, 1f, 8f), SurfaceType.Floor, material);
             Gem("Gem1", new Vector3(-3f, 0.5f, -6f));
-            Gem("Gem2", new Vector3(-11f, 0.5f, -5f));
+            Gem("Gem2", new Vector3(-11f, 0.5f, -5f), body: true);
 
             var config = ScriptableObject.CreateInstance<FloorIsLavaSessionRuleConfig>()
                 .Set("_lavaMaterial", new Material(Shader.Find("Lava")) { name = "Lava" }).Set("_layerForInteractable", 6);
@@ -78,14 +78,16 @@ namespace Host
             go.AddComponent<Surface>().Set("_type", type);
         }
 
-        private static void Gem(string name, Vector3 position)
+        /// <summary>A gem to collect; with a body, it is a physics body (it falls onto the island) until the session turns collecting on.</summary>
+        private static void Gem(string name, Vector3 position, bool body = false)
         {
             var go = new GameObject(name);
             go.transform.position = position;
             var collider = go.AddComponent<SphereCollider>();
             collider.radius = 0.3f;
             go.AddComponent<YuQuOutline>();
-            go.AddComponent<CollectZone>().Set("_collider", collider);
+            if (body) go.AddComponent<CollectRigidbodyZone>().Set("_collider", collider).Set("_rigidbody", go.GetComponent<Rigidbody>());
+            else go.AddComponent<CollectZone>().Set("_collider", collider);
         }
     }
 }

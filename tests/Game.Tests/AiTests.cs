@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Atomic.Elements;
 using AtomicEntities.GameEntity.Core;
 using AtomicEntities.GameEntity.Elements;
-using Host;
 using Modules.BehaviourTree;
 using Modules.GOAP;
 using Modules.UtilityAI;
@@ -13,38 +11,20 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The AI enemy of Noname_LetsPlay fetches its ball and throws it at a player that comes in range.</summary>
+    /// <summary>The AI enemy of Noname_LetsPlay fetches its ball and throws it at the target station in its range.</summary>
     public class AiTests
     {
         private static SceneGameEntity Enemy => GameObject.Find("Enemy").GetComponent<SceneGameEntity>();
         private static string Plan => string.Join(", ", Enemy.GetAiGoapActionList().Value.Select(a => a.Name));
 
-        /// <summary>Opens the scene; with a player, a stand-in as the enemy expects one (damageable, with an active transfer) stands at (0, 0, 40).</summary>
-        private static LogCapture Play(int frames, bool player)
+        [Fact]
+        public void EnemySensesDecidesAndPlansThenFetchesTheBallAndThrowsItAtTheTargetStation()
         {
             Run.Host("Noname_LetsPlay", 0);
-            var log = new LogCapture(); // after the last run's enemy let go of its ball
-            Run.Frames(1);
-            if (player)
-            {
-                var go = new GameObject("Player");
-                go.SetActive(false);
-                go.AddComponent<CapsuleCollider>().center = Vector3.up;
-                SceneParts.Installers(SceneParts.Entity(go, new Vector3(0f, 0f, 40f)),
-                    (typeof(GameTagsInstaller), "_gameTags", new GameTags().Set("_tags", new[] { "Player", "Damageable" })),
-                    (typeof(CarryableTransferInstaller), "_carryableTransfer", new CarryableTransfer().Set("_isActive", new ReactiveBool(true))));
-                go.SetActive(true);
-            }
-            Run.Frames(frames);
-            return log;
-        }
-
-        [Fact]
-        public void EnemySensesDecidesAndPlansThenFetchesTheBallAndThrowsItAtThePlayer()
-        {
-            using var log = Play(5, player: true);
+            using var log = new LogCapture(); // after the last run's enemy let go of its ball
+            Run.Frames(6);
             Assert.Equal("Ball", ((Component)Enemy.GetAiCarryableTarget().Value).name);
-            Assert.Equal("Player", ((Component)Enemy.GetAiEnemyTarget().Value).name);
+            Assert.Equal("Target", ((Component)Enemy.GetAiEnemyTarget().Value).name);
             Assert.Equal(12f, Enemy.GetAiEnemyTargetRadius().Value);
 
             Run.Frames(55);
@@ -52,20 +32,20 @@ namespace Game.Tests
             Assert.Contains("Enemy picks up the ball", log.Lines);
 
             Run.Frames(180);
-            Assert.Equal(new[] { "Enemy picks up the ball", "Enemy throws the ball", "Ball hits Player" },
-                log.Lines.Where(l => l.StartsWith("Enemy picks") || l.StartsWith("Enemy throws") || l.StartsWith("Ball hits P")).Take(3));
+            Assert.Equal(new[] { "Enemy picks up the ball", "Enemy throws the ball", "Ball hits Target", "Target is empty" },
+                log.Lines.Where(l => l.StartsWith("Enemy picks") || l.StartsWith("Enemy throws") || l.StartsWith("Ball hits T") || l.StartsWith("Target")).Take(4));
             Assert.Equal(0f, Vector3.Angle(Enemy.transform.forward, Vector3.forward), 0);
-            Assert.Equal(new[] { "Enemy decides Carryable", "Enemy decides AttackPlayer" }, log.Lines.Where(l => l.StartsWith("Enemy decides")).Take(2));
             Assert.Equal(new[] { "Enemy plans [IdleAction]", "Enemy plans [PickupCarryableAction]", "Enemy plans [AttackPlayerAction]" },
                 log.Lines.Where(l => l.StartsWith("Enemy plans")).Take(3));
 
-            // Without a player it fetches the ball, then stands idle.
-            using var idle = Play(120, player: false);
+            // The emptied station is no target: the enemy fetches the ball again, then stands idle.
+            Run.Frames(200);
             var position = Enemy.transform.position;
             Run.Frames(120);
             Assert.Equal("IdleAction", Plan);
             Assert.Equal(position, Enemy.transform.position);
-            Assert.Equal(new[] { "Enemy decides Carryable", "Enemy decides None" }, idle.Lines.Where(l => l.StartsWith("Enemy decides")));
+            Assert.Equal(new[] { "Enemy decides Carryable", "Enemy decides AttackPlayer", "Enemy decides Carryable", "Enemy decides None" },
+                log.Lines.Where(l => l.StartsWith("Enemy decides")));
         }
 
         private static KeyValuePair<string, bool> Fact(string name) => new(name, true);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Atomic.Entities;
 using Host;
 using AtomicEntities.GameEntity.Core;
@@ -274,57 +275,39 @@ namespace Game.Tests
         [Fact]
         public void ReactionsForwardCycleRandomlyAndAfterADelay()
         {
-            SceneGameEntity Lamp(string name, out GameObject light)
-            {
-                var go = Entity(name, new Vector3(700f, 0f, 0f));
-                light = Made(name + "Light", Vector3.zero);
-                go.AddComponent<InteractableInstaller>().Set("_interactable", new Interactable());
-                var visible = go.AddComponent<VisibleToggleable>().Set("_gameObjects", new[] { light });
-                var empty = go.AddComponent<EmptyToggleable>();
-                go.AddComponent<ToggleInteractableInstaller>().Set("_toggleables", new Toggleable[] { visible, empty });
-                return Wake(go);
-            }
-            var a = Lamp("A", out var lightA);
-            var b = Lamp("B", out var lightB);
-            var targets = new[] { a, b };
+            using var log = Run.LetsPlay("wait 1");
+            static IInteractable Switch(string name) => GameObject.Find(name).GetComponent<SceneGameEntity>().GetInteractable();
+            string[] Reactions() => log.Lines.Where(l => l.StartsWith("Bulb") || l.StartsWith("Audio: relay") || l.StartsWith("Audio: dice")).ToArray();
 
-            var go = Entity("Switch", new Vector3(700f, 0f, 0f));
-            go.AddComponent<InteractableInstaller>().Set("_interactable", new Interactable());
-            go.AddComponent<CycleInteractableInstaller>().Set("_targets", targets);
-            go.AddComponent<CycleDelayInteractableInstaller>().Set("_targets", targets).Set("_cycleIndex", 1).Set("_executeAfterInteract", new AudioEventComposite())
-                .Set("_minDelay", 0.1f).Set("_maxDelay", 0.1f);
-            var sw = Wake(go).GetInteractable();
+            // The cycle switch forwards to the bulb after index 0 at once, and after 0.2 to 0.6 s
+            // to the bulb after its own index 1 (wrapping), with the relay's click.
+            Switch("CycleSwitch").Interact(null);
+            Assert.Equal(new[] { "BulbB on" }, Reactions());
+            Run.Frames(11);
+            Assert.Single(Reactions());
+            Run.Frames(26);
+            Assert.Equal(new[] { "BulbB on", "BulbA on", "Audio: relay_click at (5, 0, 4) volume 1" }, Reactions());
 
-            sw.Interact(null);
-            Assert.True(lightB.activeSelf);
-            Assert.False(lightA.activeSelf);
-            Run.Frames(3);
-            Assert.False(lightA.activeSelf);
-            Run.Frames(6);
-            Assert.True(lightA.activeSelf);
-            Assert.True(lightB.activeSelf);
-
-            var dice = Entity("Dice", new Vector3(700f, 0f, 0f));
-            dice.AddComponent<InteractableInstaller>().Set("_interactable", new Interactable());
-            dice.AddComponent<RandomInteractableInstaller>().Set("_targets", new[] { a });
-            dice.AddComponent<RandomDelayInteractableInstaller>().Set("_targets", new[] { a }).Set("_executeAfterInteract", new AudioEventComposite())
-                .Set("_minDelay", 0.1f).Set("_maxDelay", 0.1f);
-            Wake(dice).GetInteractable().Interact(null);
-            Assert.False(lightA.activeSelf);
-            Run.Frames(9);
-            Assert.True(lightA.activeSelf);
+            // The dice switch toggles a random bulb at once and another after the delay.
+            Switch("DiceSwitch").Interact(null);
+            Assert.Equal(4, Reactions().Length);
+            Run.Frames(37);
+            Assert.Equal(new[] { "Audio: dice_roll at (7, 0, 4) volume 1" }, Reactions()[5..]);
+            Assert.Matches("^Bulb[AB] (on|off)$", Reactions()[4]);
         }
 
         [Fact]
         public void ZonesCollectCoolDownAndForwardThroughProxies()
         {
-            var collector = Wake(Entity("Collector", new Vector3(800f, 0f, 0f)));
-            var zoneGo = Made("Ball", new Vector3(800f, 0f, 0f));
-            var collider = zoneGo.AddComponent<SphereCollider>();
-            var body = zoneGo.AddComponent<Rigidbody>();
+            // The session's gem on the island is a physics body until collecting is turned on.
+            Run.LetsPlay("wait 60");
+            var collector = GameObject.Find("Visitor").GetComponent<SceneGameEntity>();
+            var zoneGo = GameObject.Find("Gem2");
+            var collider = zoneGo.GetComponent<SphereCollider>();
+            var body = zoneGo.GetComponent<Rigidbody>();
+            var ball = zoneGo.GetComponent<CollectRigidbodyZone>();
+            Assert.Equal(0.3f, zoneGo.transform.position.y, 2);
             body.linearVelocity = Vector3.up;
-            var ball = zoneGo.AddComponent<CollectRigidbodyZone>().Set("_collider", collider).Set("_rigidbody", body);
-            zoneGo.SetActive(true);
 
             Assert.False(ball.Interact(collector));
             ball.CollectEnabled = true;

@@ -24,16 +24,19 @@ namespace Game.Tests
         private static IMountable Cart => GameObject.Find("Cart").GetComponent<SceneGameEntity>().GetMountable();
 
         [Fact]
-        public void KeysMoveThePlayerThroughItsIntentAndTheMouseTurnsTheCamera()
+        public void KeysAndMouseWalkThePlayerToTheLeverAndToTheCrateThatItThrowsAtTheStation()
         {
-            Run.LetsPlay(Ready, "key D down", "wait 30", "key D up", "wait 30");
-            Assert.True(Player.position.x > 1.5f);
-            Assert.Equal(-4f, Player.position.z, 2);
+            using var log = Run.LetsPlay(Ready, "key D down", "wait 15", "key D up", "key W down", "wait 60", "key W up", "wait 10", "key E down", "key E up");
+            Assert.Single(log.Lines, l => l.StartsWith("Audio: lever_switch"));
 
-            Run.Lines("mouse 100 0", "wait 29");
-            Assert.Equal(20f, Camera.eulerAngles.y, 1);
+            Run.Lines("key W down", "wait 15", "key W up", "mouse 450 0", "key W down", "wait 240", "key W up", "wait 10", "key E down", "key E up", "wait 10");
+            Assert.Equal(90f, Camera.eulerAngles.y, 1);
             // The player faces where the camera looks (the follower view).
-            Assert.Equal(20f, Player.eulerAngles.y, 0);
+            Assert.Equal(90f, Player.eulerAngles.y, 0);
+            Assert.Same(GameObject.Find("Crate").GetComponent<SceneGameEntity>().GetCarryable(), Context.GetGameEntity().GetCarrier().CarriedItem);
+
+            Run.Lines("mouse 100 0", "mouse right down", "wait 100", "mouse left down", "mouse left up", "mouse right up", "wait 60");
+            Assert.Equal(new[] { "Crate hits Station", "Station is empty" }, log.Lines.Where(l => l.StartsWith("Crate hits S") || l.StartsWith("Station is")));
         }
 
         [Fact]
