@@ -1,5 +1,6 @@
 // The game entities of Noname_LetsPlay (009): a visitor that selects and interacts, a lever with reactions, a lamp, zones.
 using System;
+using System.Linq;
 using Atomic.Elements;
 using AtomicEntities.GameEntity.Core;
 using AtomicEntities.GameEntity.Elements;
@@ -92,14 +93,10 @@ namespace Host
             // Two switches north-east of the lever forward to two bulbs: one in turn (and the next after
             // a delay, with a relay click), one at random (and again at random after a delay).
             var bulbs = new[] { Bulb("BulbA", new Vector3(5f, 0f, 7f)), Bulb("BulbB", new Vector3(7f, 0f, 7f)) };
-            Installers(Switch("CycleSwitch", new Vector3(5f, 0f, 4f)),
-                (typeof(SelectableInstaller), new object[] { "_selectable", new Selectable() }),
-                (typeof(InteractableInstaller), new object[] { "_interactable", new Interactable() }),
+            Switch("CycleSwitch", new Vector3(5f, 0f, 4f),
                 (typeof(CycleInteractableInstaller), new object[] { "_targets", bulbs }),
                 (typeof(CycleDelayInteractableInstaller), new object[] { "_targets", bulbs, "_cycleIndex", 1, "_executeAfterInteract", Sound("relay_click") }));
-            Installers(Switch("DiceSwitch", new Vector3(7f, 0f, 4f)),
-                (typeof(SelectableInstaller), new object[] { "_selectable", new Selectable() }),
-                (typeof(InteractableInstaller), new object[] { "_interactable", new Interactable() }),
+            Switch("DiceSwitch", new Vector3(7f, 0f, 4f),
                 (typeof(RandomInteractableInstaller), new object[] { "_targets", bulbs }),
                 (typeof(RandomDelayInteractableInstaller), new object[] { "_targets", bulbs, "_executeAfterInteract", Sound("dice_roll") }));
 
@@ -129,11 +126,13 @@ namespace Host
             return bulb.GetComponent<SceneGameEntity>();
         }
 
-        private static GameObject Switch(string name, Vector3 position)
+        /// <summary>A selectable switch whose interactions go to its reactions.</summary>
+        private static void Switch(string name, Vector3 position, params (Type type, object[] fields)[] reactions)
         {
             var go = Entity(name, position);
             go.AddComponent<BoxCollider>();
-            return go;
+            Installers(go, reactions.Prepend((typeof(InteractableInstaller), new object[] { "_interactable", new Interactable() }))
+                .Prepend((typeof(SelectableInstaller), new object[] { "_selectable", new Selectable() })).ToArray());
         }
 
         private static T Zone<T>(string name, Vector3 position) where T : BaseInteractableZone
