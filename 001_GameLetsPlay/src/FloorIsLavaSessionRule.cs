@@ -303,8 +303,9 @@ namespace Game.LetsPlay
 			foreach (var meshRenderer in meshRenderers)
 			{
 				// TryAdd keeps the first material seen, so a renderer under nested Surfaces
-				// restores its true original. Reading .material creates a per-renderer instance.
-				_meshRenderers.TryAdd(meshRenderer, meshRenderer.material);
+				// restores its true original. The shared material is kept, so no per-renderer copy
+				// is made.
+				_meshRenderers.TryAdd(meshRenderer, meshRenderer.sharedMaterial);
 			}
 		}
 
@@ -321,7 +322,7 @@ namespace Game.LetsPlay
 		{
 			foreach (var kvp in _meshRenderers)
 			{
-				kvp.Key.material = kvp.Value;
+				kvp.Key.sharedMaterial = kvp.Value;
 			}
 
 			_meshRenderers.Clear();

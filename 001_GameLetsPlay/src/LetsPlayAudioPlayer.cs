@@ -36,6 +36,7 @@ namespace Game.LetsPlay
 	{
 		private readonly YuGfGamePlayEventBusListener _eventBus = new();
 		[UnityEngine.SerializeField] private AudioEventPlayer _audioEventPlayer;
+		private UnityEngine.Coroutine _playDelay;
 
 		public void PlayMiniGame()
 		{
@@ -60,15 +61,16 @@ namespace Game.LetsPlay
 			UnityEngine.Debug.Log($"[{GetType().Name}] : {obj.NewPlayState}");
 			if (obj.NewPlayState == YuGfGamePlayState.Playing)
 			{
-				// Play state starts the current handle after a 2 second delay; no stop state
-				// cancels that pending delay.
-				this.ExtCoroutineActionDelay(_audioEventPlayer.PlayHandle, 2f);
+				// Play state starts the current handle after a 2 second delay; Menu cancels that
+				// pending delay.
+				_playDelay = this.ExtCoroutineActionDelay(_audioEventPlayer.PlayHandle, 2f);
 				return;
 			}
 
 			if (obj.NewPlayState == YuGfGamePlayState.Menu)
 			{
 				// States other than Play and Menu leave the music unchanged.
+				if (_playDelay != null) StopCoroutine(_playDelay);
 				_audioEventPlayer.StopHandle();
 			}
 		}

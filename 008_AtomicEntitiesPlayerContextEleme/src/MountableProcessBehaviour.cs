@@ -180,13 +180,19 @@ namespace AtomicEntities.PlayerContext.Elements
             if (!_enabled)
                 return;
 
-            // A transition can be cleared from outside by resetting IsTransitioning; the timer
-            // then simply stops counting.
             if (_tickMountable == null)
                 return;
 
+            // A transition cleared from outside by resetting IsTransitioning is abandoned, as in
+            // ProcessComplete when the occupant changed.
             if(!_tickMountable.IsTransitioning)
+            {
+                _tickMountable = null;
+                _transitionOccupant = null;
+                _timer = 0f;
+                _allowInput = _mounted == null;
                 return;
+            }
 
             _timer -= deltaTime;
             // A zero or negative duration completes on the next tick rather than immediately.

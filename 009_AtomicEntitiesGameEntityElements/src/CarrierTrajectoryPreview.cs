@@ -93,11 +93,11 @@ namespace AtomicEntities.GameEntity.Elements
         }
 
         /// <summary>
-        /// Unbinding on both disable and destroy removes the event subscription in either case.
+        /// Disabling only hides the preview, so it works again once re-enabled; destroy unbinds.
         /// </summary>
         private void OnDisable()
         {
-            Unbind();
+            _renderer?.Hide();
         }
 
         private void OnDestroy()

@@ -183,6 +183,7 @@ namespace AtomicEntities.GameEntity.Elements
                 // than forcing physics on.
                 _rigidbody.isKinematic = _originalIsKinematic;
             }
+            _selectable.TriggerEnabled = true;
             _originalParent = null;
             _releasePending = false;
         }

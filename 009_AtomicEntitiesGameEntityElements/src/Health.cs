@@ -64,6 +64,7 @@ namespace AtomicEntities.GameEntity.Elements
             if (heal <= 0) return;
             var oldValue = Current;
             Current = Math.Min(Max, Current + heal);
+            if (oldValue == Current) return;
             OnHealthChanged?.Invoke(oldValue, Current);
             if (oldValue <= 0 && Current > 0) OnAlive?.Invoke();
         }

@@ -46,7 +46,7 @@ namespace AtomicEntities.GameEntity.Elements
 		{
 			get => _triggerCollider ? _triggerCollider.gameObject.activeSelf : true;
 			// Without a trigger collider, setting does nothing and the getter reports true.
-			set => _triggerCollider?.gameObject.SetActive(value);
+			set { if (_triggerCollider) _triggerCollider.gameObject.SetActive(value); }
 		}
 		
 		public void Select(IGameEntity selector)
@@ -88,8 +88,9 @@ namespace AtomicEntities.GameEntity.Elements
 			_selectors.RemoveWhere(selector => selector == null);
 
 			// Forces the flag false while the condition fails, even though selectors stay in the
-			// set.
+			// set; once it holds again, the selectors that stayed set it back.
 			if(wasSelected && !Selected || !Condition.Invoke()) ApplySelection(false);
+			else if (Selected && !_selected.Value) ApplySelection(true);
 		}
 
 		private void ApplySelection(bool selected) => _selected.Value = selected;

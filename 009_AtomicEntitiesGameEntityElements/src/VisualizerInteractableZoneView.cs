@@ -18,10 +18,13 @@ namespace AtomicEntities.GameEntity.Elements
         private void OnEnable()
         {
             _interactable.OnInteracted += OnInteracted;
-            // Visibility is synced on enable; it is only updated again on interaction, so the
-            // visual does not reappear by itself when the cooldown ends.
             _visual.SetActive(_interactable.IsIdle);
         }
+
+        /// <summary>
+        /// Hides the visual while a cooldown runs and shows it again when the cooldown ends.
+        /// </summary>
+        private void Update() => _visual.SetActive(_interactable.IsIdle);
 
         private void OnDisable()
         {
@@ -31,7 +34,7 @@ namespace AtomicEntities.GameEntity.Elements
         private void OnInteracted(IGameEntity interactor)
         {
             // For cooldown zones IsIdle is still true at this point, because the timer is set
-            // after listeners run.
+            // after listeners run; Update hides the visual on the next frame.
             _visual.SetActive(_interactable.IsIdle);
             if (_vfx)
                 _vfx.Play();

@@ -1,6 +1,7 @@
 using System.Linq;
 using AtomicEntities.GameEntity.Core;
 using AtomicEntities.GameEntity.Elements;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -97,6 +98,12 @@ namespace Game.Tests
             var carrier = Carrier;
             var crate = Crate;
             Assert.True(carrier.IsCarried);
+            // A selection trigger on the crate, hidden while it is carried.
+            var trigger = new GameObject("CrateTrigger").AddComponent<SphereCollider>();
+            trigger.isTrigger = true;
+            trigger.transform.SetParent(crate, false);
+            var selectable = (Selectable)crate.GetComponent<SceneGameEntity>().GetSelectable();
+            selectable.Set("_triggerCollider", trigger).TriggerEnabled = false;
 
             GameObject.Find("Porter").SetActive(false);
             Run.Frames(40);
@@ -104,6 +111,7 @@ namespace Game.Tests
             Assert.Null(crate.parent);
             Assert.False(crate.GetComponent<Rigidbody>().isKinematic);
             Assert.Equal(0.2f, crate.position.y, 2);
+            Assert.True(selectable.TriggerEnabled);
             Assert.Equal("Porter lets go of the crate", log.Lines.Last(l => l.StartsWith("Porter")));
         }
 

@@ -209,6 +209,26 @@ namespace Game.Tests
             Assert.True(centredSelectable.Selected);
             Assert.Equal(new[] { "Centred on" }, views);
 
+            // While its condition fails the target shows unselected; the selector that stayed
+            // selects it again once the condition holds.
+            var allowed = false;
+            centredSelectable.Condition.Add(() => allowed);
+            Run.Frames(1);
+            Assert.False(centred.GetSelectableSelected().Value);
+            allowed = true;
+            Run.Frames(1);
+            Assert.True(centred.GetSelectableSelected().Value);
+            views.Clear();
+            views.Add("Centred on");
+
+            // A destroyed trigger collider leaves its object alone.
+            var trigger = Made("CentredTrigger", Vector3.zero);
+            trigger.SetActive(true);
+            centredSelectable.Set("_triggerCollider", trigger.AddComponent<SphereCollider>());
+            UnityEngine.Object.DestroyImmediate(trigger.GetComponent<SphereCollider>());
+            centredSelectable.TriggerEnabled = false;
+            Assert.True(trigger.activeSelf);
+
             UnityEngine.Object.DestroyImmediate(second.gameObject);
             Run.Frames(1);
             Assert.False(centred.GetSelectableSelected().Value);
@@ -320,6 +340,9 @@ namespace Game.Tests
 
             var heal = Made("Heal", new Vector3(800f, 0f, 0f));
             var healing = heal.AddComponent<HealingZone>().Set("_cooldown", 0.5f);
+            var visual = Made("HealVisual", Vector3.zero);
+            visual.SetActive(true);
+            heal.AddComponent<VisualizerInteractableZoneView>().Set("_interactable", healing).Set("_visual", visual);
             var proxyGo = Made("HealProxy", new Vector3(800f, 0f, 0f));
             var proxy = proxyGo.AddComponent<InteractableZoneProxy>().Set("_interactableZone", healing);
             heal.SetActive(true);
@@ -327,11 +350,15 @@ namespace Game.Tests
             var heard = 0;
             proxy.OnInteracted += _ => heard++;
 
+            Assert.True(visual.activeSelf);
             Assert.True(proxy.Interact(collector));
             Assert.False(healing.IsIdle);
             Assert.False(proxy.Interact(collector));
-            Run.Frames(31);
+            Run.Frames(1);
+            Assert.False(visual.activeSelf);
+            Run.Frames(30);
             Assert.True(healing.IsIdle);
+            Assert.True(visual.activeSelf);
             Assert.True(proxy.Interact(collector));
             Assert.Equal(2, heard);
         }

@@ -67,12 +67,29 @@ namespace Game.Tests
             Assert.Equal(YuCaCameraView.MountedFollower, View);
             Assert.Same(Context.GetGameEntity(), Cart.Occupant);
             Run.Near(new Vector3(0f, 0.8f, -2.4f), Player.position);
+            // The ride blocks the player's input, not the camera's.
+            var yaw = Camera.eulerAngles.y;
+            Run.Lines("mouse 450 0");
+            Assert.NotEqual(yaw, Camera.eulerAngles.y, 1);
 
             Run.Lines("key E down", "wait 39", "key E up");
             Assert.Equal(YuCaCameraView.Follower, View);
             Assert.Null(Cart.Occupant);
             Run.Near(new Vector3(1.2f, 0f, -2f), Player.position);
             Assert.Equal(new[] { "ProcessBegin", "ProcessComplete", "ProcessBegin", "ProcessComplete" }, log.Lines.Where(l => l.StartsWith("Process")));
+        }
+
+        [Fact]
+        public void AMountCancelledFromOutsideFreesInputAndTheCart()
+        {
+            using var log = Run.LetsPlay(Ready, "key E down", "wait 10", "key E up");
+            Cart.IsTransitioning = false;
+            Run.Lines("wait 40", "key W down", "wait 10", "key W up");
+            Assert.Null(Cart.Occupant);
+            Assert.True(Player.position.z > -4f);
+
+            Run.Lines("key S down", "wait 10", "key S up", "key E down", Transition, "key E up");
+            Assert.Same(Context.GetGameEntity(), Cart.Occupant);
         }
 
         [Fact]
