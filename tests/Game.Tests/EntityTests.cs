@@ -218,21 +218,21 @@ namespace Game.Tests
             allowed = true;
             Run.Frames(1);
             Assert.True(centred.GetSelectableSelected().Value);
-            views.Clear();
-            views.Add("Centred on");
+            Assert.Equal(new[] { "Centred on", "Centred off", "Centred on" }, views);
 
             // A destroyed trigger collider leaves its object alone.
             var trigger = Made("CentredTrigger", Vector3.zero);
             trigger.SetActive(true);
-            centredSelectable.Set("_triggerCollider", trigger.AddComponent<SphereCollider>());
-            UnityEngine.Object.DestroyImmediate(trigger.GetComponent<SphereCollider>());
+            var triggerCollider = trigger.AddComponent<SphereCollider>();
+            centredSelectable.Set("_triggerCollider", triggerCollider);
+            UnityEngine.Object.DestroyImmediate(triggerCollider);
             centredSelectable.TriggerEnabled = false;
             Assert.True(trigger.activeSelf);
 
             UnityEngine.Object.DestroyImmediate(second.gameObject);
             Run.Frames(1);
             Assert.False(centred.GetSelectableSelected().Value);
-            Assert.Equal(new[] { "Centred on", "Centred off" }, views);
+            Assert.Equal(new[] { "Centred on", "Centred off", "Centred on", "Centred off" }, views);
         }
 
         [Fact]

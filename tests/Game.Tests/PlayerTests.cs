@@ -82,7 +82,7 @@ namespace Game.Tests
         [Fact]
         public void AMountCancelledFromOutsideFreesInputAndTheCart()
         {
-            using var log = Run.LetsPlay(Ready, "key E down", "wait 10", "key E up");
+            Run.LetsPlay(Ready, "key E down", "wait 10", "key E up").Dispose();
             Cart.IsTransitioning = false;
             Run.Lines("wait 40", "key W down", "wait 10", "key W up");
             Assert.Null(Cart.Occupant);
